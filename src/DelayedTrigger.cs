@@ -1,0 +1,44 @@
+using System;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.Audio;
+using TMPro;
+using Random = UnityEngine.Random;
+using Object = UnityEngine.Object;
+using Collider2D = UnityEngine.Collider2D;
+
+/// <summary>
+/// Relays an activation: after desiredDelay it activates every object tagged Activateable with
+/// targetId.
+/// </summary>
+public class DelayedTrigger : MonoBehaviour {
+	public float desiredDelay;
+	float curDelay;
+	public int id, targetId;
+	bool counting;
+	void Update () {
+		if (!counting) {
+			return;
+		}
+		curDelay -= Time.deltaTime;
+		if (curDelay < 0) {
+			// Cleared before sending, so it fires once per activation even if the message loops
+			// back to this id.
+			counting = false;
+			var level = GameObject.FindGameObjectsWithTag ("Activateable");
+			foreach (var c in level) {
+				c.SendMessage ("Activate", targetId, SendMessageOptions.DontRequireReceiver);
+			}
+		}
+	}
+
+	/// <summary>
+	/// A second matching activation while counting restarts the delay instead of queueing another.
+	/// </summary>
+	public void Activate(int idd) {
+		if (idd == id) {
+			counting = true;
+			curDelay = desiredDelay;
+		}
+	}
+}

@@ -1,0 +1,16 @@
+using UnityEngine;
+
+[System.Serializable]
+public class SelectableCharacter
+{
+    /// <summary>
+    /// Plain data entry for a character shown in the selection screen.
+    /// </summary>
+    public string name;
+    public string prefabPath;
+    [TextArea]
+    public string loreDescription;
+    [TextArea]
+    public string gameplayDescription;
+    public Sprite charSprite;
+}

@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public static class Vector2Extension 
+{
+    /// <summary>
+    /// Rotates counterclockwise by degrees; e.g. (1,0) rotated by 90 gives (0,1).
+    /// </summary>
+    public static Vector2 Rotate(this Vector2 v, float degrees)
+    {
+        float sin = Mathf.Sin(degrees * Mathf.Deg2Rad);
+        float cos = Mathf.Cos(degrees * Mathf.Deg2Rad);
+
+        float tx = v.x;
+        float ty = v.y;
+        v.x = (cos * tx) - (sin * ty);
+        v.y = (sin * tx) + (cos * ty);
+        return v;
+    }
+}
