@@ -70,7 +70,7 @@ public class FacialExpression : MonoBehaviour
                         }
                     }else if((body.health < body.dyingStateTreshold) || body.shockTime > 1.4f){
                         head.sprite = sadFace;
-                    }else if((body.controlState != BodyScript.states.normal && body.rb.velocity.magnitude > 5f) || body.isInWater || body.temporarySlowdown > 0.1f || body.oxygen < 22f){
+                    }else if((body.controlState != BodyScript.RagdollState.FullControl && body.rb.velocity.magnitude > 5f) || body.isInWater || body.temporarySlowdown > 0.1f || body.oxygen < 22f){
                         head.sprite = halfClosedFace;
                     }else if((body.weapon.isReloading) || body.stamina < body.maxHealth*0.5f){
                         head.sprite = worriedFace;
@@ -93,7 +93,7 @@ public class FacialExpression : MonoBehaviour
                     
                     }else if((body.health < body.dyingStateTreshold) || body.shockTime > 1.4f){
                         head.sprite = sadFace;
-                    }else if((body.controlState != BodyScript.states.normal && body.rb.velocity.magnitude > 5f) || body.isInWater || body.temporarySlowdown > 0.1f || body.oxygen < 22f){
+                    }else if((body.controlState != BodyScript.RagdollState.FullControl && body.rb.velocity.magnitude > 5f) || body.isInWater || body.temporarySlowdown > 0.1f || body.oxygen < 22f){
                         head.sprite = halfClosedFace;
                     }else if((body.weapon.isReloading) || body.stamina < body.maxHealth*0.5f){
                         head.sprite = worriedFace;

@@ -62,7 +62,7 @@ public class FireScript : MonoBehaviour
                         bodyScript.burnIntensity += 0.004f;
                         bodyScript.Damaged();
 
-                        if(bodyScript.controlState == BodyScript.states.normal){
+                        if(bodyScript.controlState == BodyScript.RagdollState.FullControl){
                             if(bodyScript.stamina < bodyScript.maxHealth*0.5f){
                                 bodyScript.shockTime = 1f;
                                 bodyScript.EnterHalfControl();

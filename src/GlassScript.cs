@@ -4,6 +4,8 @@ public class GlassScript : MonoBehaviour {
     public float health = 30;
     public GameObject particleToSpawn;
     public Sprite shatterSprite;
+    // SendMessage senders pass only the damage; the mark then sits at the pane's centre.
+    public void Damage(float dmg) { Damage(dmg, transform.position); }
     /// <summary>
     /// Every hit leaves a shatter mark, even the one that breaks the glass; the mark is parented
     /// here, so it goes when the glass is destroyed.

@@ -325,7 +325,7 @@ public class VehicleBase : MonoBehaviour
                 engineDisabled = true;
 
             // Throws the driver out if they are no longer fully alive or the vehicle is destroyed.
-            if (occupant.controlState != BodyScript.ControlState.Alive || health <= 0)
+            if (occupant.controlState != BodyScript.RagdollState.FullControl || health <= 0)
             {
                 occupant.ExitVehicle();
             }

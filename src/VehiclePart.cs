@@ -106,7 +106,7 @@ public class VehiclePart : MonoBehaviour
                     {
                         body.shockTime += 3;
 
-                        if (body.controlState == BodyScript.ControlState.Alive)
+                        if (body.controlState == BodyScript.RagdollState.FullControl)
                             body.EnterHalfControl();
 
                         body.health -= impactVelocity * 2.5f;

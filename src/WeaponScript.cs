@@ -51,7 +51,7 @@ public class WeaponScript : MonoBehaviour
             body.ArmsAnimator.SetBool("climbing", body.isClimbing);
             body.ArmsAnimator.SetBool("inVehicle", body.inVehicle);
             body.ArmsAnimator.SetBool("crouching", body.crouchAmount > 0.5);
-            body.ArmsAnimator.SetBool("ragdoll", body.controlState != ControlStates.Normal);
+            body.ArmsAnimator.SetBool("ragdoll", body.controlState != BodyScript.RagdollState.FullControl);
         }
     }
 
@@ -275,7 +275,7 @@ public class WeaponScript : MonoBehaviour
         }
         // A body in normal control is pushed through its own rigidbody; otherwise the push goes to
         // the arms' parent rigidbody with a smaller factor, 60 instead of 80.
-        if (body.controlState == ControlStates.Normal)
+        if (body.controlState == BodyScript.RagdollState.FullControl)
             body.rb.AddForce(-transform.right * invert * stats.knockback * stats.selfKnockbackMult * 80 * stats.bulletAmount);
         else
             body.Arms.transform.parent.GetComponent<Rigidbody2D>().AddForce(-transform.right * invert * stats.knockback * stats.selfKnockbackMult * 60 * stats.bulletAmount);
@@ -462,7 +462,7 @@ public class WeaponScript : MonoBehaviour
                                 }
 
                                 // Shoving
-                                if (bodd.controlState != ControlStates.Normal){
+                                if (bodd.controlState != BodyScript.RagdollState.FullControl){
                                     closestLimb.rb.AddForceAtPosition(transform.right * stats.knockback * 1.65f, h.point, ForceMode2D.Impulse);
                                 }
 
@@ -659,7 +659,7 @@ public class WeaponScript : MonoBehaviour
         // A knock-down weapon puts the shooter into half control with 1 second of shock, but only
         // from normal control.
         if (stats.knockDownShot){
-            if (body.controlState == ControlStates.Normal){
+            if (body.controlState == BodyScript.RagdollState.FullControl){
                 body.EnterHalfControl();
                 body.shockTime = 1f;
             }

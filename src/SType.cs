@@ -1,0 +1,12 @@
+/// <summary>
+/// Surface kinds a SurfaceType marks a collider with.
+/// </summary>
+public enum SType
+{
+    Default,
+    Metal,
+    Wood,
+    Glass,
+    Dirt,
+    Flesh
+}

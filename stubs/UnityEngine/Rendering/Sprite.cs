@@ -1,0 +1,14 @@
+// Stand-in for the Unity engine: Sprite, a rectangle of a texture at a pixel density.
+namespace UnityEngine
+{
+    public class Sprite : Object
+    {
+        public Texture2D texture { get; private set; }
+        public float pixelsPerUnit { get; private set; }
+
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
+        {
+            return new Sprite { texture = texture, pixelsPerUnit = pixelsPerUnit };
+        }
+    }
+}

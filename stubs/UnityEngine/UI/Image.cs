@@ -1,0 +1,7 @@
+// Stand-in for the Unity engine: UI Image.
+namespace UnityEngine.UI
+{
+    public class Image : Graphic
+    {
+    }
+}

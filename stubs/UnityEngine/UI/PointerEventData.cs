@@ -1,0 +1,10 @@
+// Stand-in for the Unity engine: PointerEventData, what a pointer event carries.
+namespace UnityEngine.EventSystems
+{
+    public class PointerEventData
+    {
+        public PointerEventData(EventSystem eventSystem)
+        {
+        }
+    }
+}
