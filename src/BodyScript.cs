@@ -162,8 +162,6 @@ public class BodyScript : MonoBehaviour
                 ScreenFXManager.main.PlayerDeath();
             return;
         }
-        // Enemies leave their gun for the player to take.
-        DropWeapon();
         if (PlayerScript.player && team != PlayerScript.player.bodyScript.team)
         {
             if (MissionManager.main)
@@ -171,6 +169,8 @@ public class BodyScript : MonoBehaviour
             if (ScreenFXManager.main)
                 ScreenFXManager.main.OnKill(onScreen);
         }
+        // Enemies leave their gun for the player to take.
+        DropWeapon();
     }
 
     public void EnterHalfControl()
