@@ -191,6 +191,9 @@ public class BodyScript : MonoBehaviour
     void Update()
     {
         float dt = Time.deltaTime;
+        // Health set to zero or less without a hit (a lethal dismemberment) still kills.
+        if (health <= 0)
+            Damaged();
         if (isAlive)
         {
             if (health < maxHealth)

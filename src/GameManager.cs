@@ -62,17 +62,13 @@ public class GameManager : MonoBehaviour
 
     void Update()
     {
-        if (Input.GetKeyDown(KeyCode.Escape))
-        {
-            paused = !paused;
-        }
         rainLoop.Update();
     }
 
     public void UpdateRain()
     {
         SetParticles(rainParticles, rainIntensity * maxRainRate);
-        // The loop fades toward the intensity and stops itself once silent.
+        // The loop fades toward the intensity.
         if (rainIntensity > 0)
         {
             rainLoop.Play(Mathf.Clamp01(rainIntensity));

@@ -16,6 +16,7 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Send(message, LogType.Log);
+        public static void LogWarning(object message) => Send(message, LogType.Warning);
         public static void LogError(object message) => Send(message, LogType.Error);
 
         public static void LogException(Exception exception)

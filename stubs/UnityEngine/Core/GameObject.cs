@@ -80,6 +80,10 @@ namespace UnityEngine
                 }
             }
             var c = (Component)Activator.CreateInstance(type, true);
+            if (c is MonoBehaviour)
+            {
+                Serialize(c);
+            }
             Attach(c);
             if (c is MonoBehaviour m && !isAsset)
             {
@@ -87,6 +91,28 @@ namespace UnityEngine
                 Engine.Refresh(m);
             }
             return c;
+        }
+
+        // As the engine's serializer does, serialized lists, arrays and strings left null start empty.
+        static void Serialize(Component c)
+        {
+            for (Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized && !f.IsInitOnly && f.GetValue(c) == null)
+                    {
+                        if (f.FieldType.IsArray)
+                        {
+                            f.SetValue(c, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                        }
+                        else if (f.FieldType == typeof(string) || f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>))
+                        {
+                            f.SetValue(c, f.FieldType == typeof(string) ? "" : Activator.CreateInstance(f.FieldType));
+                        }
+                    }
+                }
+            }
         }
 
         public T GetComponent<T>()
