@@ -7,11 +7,11 @@ using Object = UnityEngine.Object;
 
 public class HazardTests : SceneTest
 {
-    static BodyScript Body(float x, float y, string team = "enemies")
+    static BodyScript Body(float x, float y, WeaponPreset w = null)
     {
         GameObject h = Make("Holder", new Vector2(x, y));
         h.SetActive(false);
-        BodyScript b = MakeBody(h, team, null);
+        BodyScript b = MakeBody(h, "enemies", w);
         h.SetActive(true);
         return b;
     }
@@ -49,12 +49,8 @@ public class HazardTests : SceneTest
         return Object.Instantiate(Resources.Load<GameObject>("Spawnables/FireParticle"), new Vector2(x, y), Quaternion.identity).GetComponent<FireScript>();
     }
 
-    // J8
-    [Fact]
-    public void KillZoneKillsALimbThatEntersAndGibsTheHead()
+    static LimbScript Gibbable(BodyScript b)
     {
-        Scene();
-        BodyScript b = Body(0, 0);
         LimbScript head = b.limbs[0];
         DismemberManager d = head.gameObject.AddComponent<DismemberManager>();
         d.body = b;
@@ -64,6 +60,16 @@ public class HazardTests : SceneTest
         d.dismemberJoint = new Joint2D[0];
         d.dismemberRender = new SpriteRenderer[0];
         d.dismemberSprites = new Sprite[0];
+        return head;
+    }
+
+    // J8
+    [Fact]
+    public void KillZoneKillsALimbThatEntersAndGibsTheHead()
+    {
+        Scene();
+        BodyScript b = Body(0, 0);
+        LimbScript head = Gibbable(b);
         Zone(0, 1.3f, 0.2f, 0.2f, typeof(KillZone)).GetComponent<KillZone>().gibHead = true;
         Run(0.1f);
         Assert.False(b.isAlive);
@@ -72,15 +78,16 @@ public class HazardTests : SceneTest
 
     // J8
     [Fact]
-    public void KillZoneKillsABodyColliderButNotADismemberedLimb()
+    public void KillZoneKillsAndGibsABodyColliderButSparesADismemberedLimb()
     {
         Scene();
         BodyScript b = Body(0, 0), cut = Body(10, 0);
+        Gibbable(b);
         cut.limbs[0].dismembered = true;
-        Zone(0, 0, 0.1f, 0.1f, typeof(KillZone));
+        Zone(0, 0, 0.1f, 0.1f, typeof(KillZone)).GetComponent<KillZone>().gibHead = true;
         Zone(10, 1.3f, 0.2f, 0.2f, typeof(KillZone));
         Run(0.1f);
-        Assert.False(b.isAlive);
+        Assert.True(!b.isAlive && b.deHeaded);
         Assert.True(cut.isAlive);
     }
 
@@ -109,15 +116,15 @@ public class HazardTests : SceneTest
         kin.GetComponent<Rigidbody2D>().isKinematic = true;
         GameObject cos = Make("Cos", new Vector2(2, 2), null, typeof(BoxCollider2D), typeof(Rigidbody2D));
         cos.layer = LayerMask.NameToLayer("Cosmetic");
-        BodyScript player = Body(0, 0, "player"), lev = Body(5, 0);
-        player.isPlayer = true;
-        player.isAlive = false;
+        BodyScript deadPlayer = Body(0, 0), lev = Body(5, 0);
+        deadPlayer.isPlayer = true;
+        deadPlayer.isAlive = false;
         lev.gameObject.AddComponent<LevitatorScript>();
         lev.Death();
         Zone(3, 0, 12, 6, typeof(Incinerator));
         Run(0.1f);
         Assert.True(kin && cos);
-        Assert.True(player.gameObject.activeSelf && lev.gameObject.activeSelf);
+        Assert.True(deadPlayer.gameObject.activeSelf && lev.gameObject.activeSelf);
     }
 
     // J10
@@ -202,35 +209,42 @@ public class HazardTests : SceneTest
 
     // J13
     [Fact]
-    public void ThrownGrenadeExplodesOnGroundPushingHurtingBurningCrackingAndAlerting()
+    public void ThrownGrenadeExplodesOnContactPushingHurtingBurningCrackingAndAlerting()
     {
-        GameObject wall = Zone(0, 0, 10, 10);
-        wall.tag = "Wall";
+        Zone(0, 0, 10, 10).tag = "Wall";
         Scene();
         GameObject floor = MakeGround(new Vector2(0, -2), new Vector2(60, 1));
-        AIScript near = MakeEnemy(new Vector2(2, 0.5f), null), far = MakeEnemy(new Vector2(20, 0.5f), null);
-        GameObject g = Make("Grenade", Vector2.zero, null, typeof(BoxCollider2D), typeof(Rigidbody2D), typeof(GrenadeScript));
-        g.transform.rotation = Quaternion.Euler(0, 0, -90);
+        GameObject g = new GameObject("Grenade", typeof(BoxCollider2D), typeof(Rigidbody2D), typeof(GrenadeScript));
         g.GetComponent<BoxCollider2D>().size = new Vector2(0.2f, 0.2f);
         g.GetComponent<Rigidbody2D>().gravityScale = 0;
         GrenadeScript s = g.GetComponent<GrenadeScript>();
         s.startSpeed = 10;
-        s.range = 6;
+        s.range = 4;
         s.force = 10;
         s.damage = 40;
         s.fireAmount = 4;
         s.objOnDestroy = Make("Smoke", Vector2.zero);
-        for (int i = 0; i < 50 && g; i++)
+        Engine.AddAsset("Grenade", g);
+        WeaponPreset launcher = MakeWeapon("Launcher");
+        launcher.shootType = 1;
+        launcher.tracerLine = g;
+        BodyScript thrower = Body(-6, 0.5f, launcher);
+        Make("Crate", new Vector2(-4.5f, 0.9f), null, typeof(BoxCollider2D));
+        AIScript near = MakeEnemy(new Vector2(0, 0.5f), null), far = MakeEnemy(new Vector2(20, 0.5f), null);
+        Run(0.1f);
+        thrower.weapon.Shoot();
+        GrenadeScript thrown = Object.FindObjectsOfType<GrenadeScript>().Single();
+        for (int i = 0; i < 50 && thrown; i++)
         {
             Engine.Frame(0.02f);
         }
+        Assert.Equal(100, thrower.health);
         Assert.Equal(60, near.body.health, 0);
         Assert.True(near.body.rb.velocity.x > 5);
         Assert.True(near.alerted && far.alerted);
-        Assert.Equal(0, near.targetX, 1);
-        Assert.Equal(20, far.targetX, 1);
+        Assert.Equal(Object.FindObjectsOfType<SpriteRenderer>().Single(r => r.name == "FloorCrack(Clone)").transform.position.x, near.targetX);
+        Assert.Equal(20, far.targetX);
         Assert.NotEmpty(floor.GetComponentsInChildren<FireScript>());
-        Assert.Equal(1, Count("FloorCrack"));
         Assert.Equal(1, Count("BackgroundCrack"));
     }
 
@@ -239,7 +253,8 @@ public class HazardTests : SceneTest
     public void ExplosionTakesAFifthFromTheFireImmuneAndNothingBehindGround()
     {
         Scene();
-        BodyScript immune = Body(2, 0), hidden = Body(-3, 0);
+        // Only the head of the first is in range.
+        BodyScript immune = Body(0, -6.1f), hidden = Body(-3, 0);
         immune.fireImmune = true;
         MakeGround(new Vector2(-1.5f, 0), new Vector2(0.5f, 6));
         ExplosionHandler.CreateExplosion(null, Vector2.zero, 5, 10, 40, 0, null);
