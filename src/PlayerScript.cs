@@ -16,7 +16,6 @@ public class PlayerScript : MonoBehaviour
         { "Left", KeyCode.A }, { "Right", KeyCode.D }, { "Up", KeyCode.W }, { "Down", KeyCode.S },
         { "Fire", KeyCode.Mouse0 }, { "Reload", KeyCode.R }, { "Pickup", KeyCode.E }, { "Use", KeyCode.F },
         { "Slowmo", KeyCode.LeftShift }, { "SkipSong", KeyCode.N },
-        { "Slot1", KeyCode.Alpha1 }, { "Slot2", KeyCode.Alpha2 }, { "Slot3", KeyCode.Alpha3 },
     };
 
     public float pickupRange = 1.5f;
@@ -91,26 +90,11 @@ public class PlayerScript : MonoBehaviour
         {
             if (wep.stats.fullAuto ? Input.GetKey(keys["Fire"]) : Input.GetKeyDown(keys["Fire"]))
             {
-                // Clicking with an empty magazine reloads instead.
-                if (wep.ammo <= 0)
-                {
-                    wep.ReloadWeapon();
-                }
-                else
-                {
-                    wep.Shoot();
-                }
+                wep.Shoot();
             }
             if (Input.GetKeyDown(keys["Reload"]))
             {
                 wep.ReloadWeapon();
-            }
-        }
-        for (int i = 0; i < body.weapons.Count; i++)
-        {
-            if (Input.GetKeyDown(keys["Slot" + (i + 1)]) && body.weapons[i] && (body.unarmed || body.currentWeapon != i))
-            {
-                body.ChangeWeapon(i);
             }
         }
 
