@@ -140,12 +140,9 @@ public class BodyScript : MonoBehaviour
         {
             Death();
         }
-        else if (controlState == RagdollState.FullControl && (stamina <= 0 || crit))
+        else if (controlState == RagdollState.FullControl && stamina <= 0)
         {
-            // A critical hit staggers a survivor for a moment.
             EnterHalfControl();
-            if (crit)
-                shockTime = Mathf.Max(shockTime, 0.5f);
         }
     }
 
@@ -169,8 +166,6 @@ public class BodyScript : MonoBehaviour
             if (ScreenFXManager.main)
                 ScreenFXManager.main.OnKill(onScreen);
         }
-        // Enemies leave their gun for the player to take.
-        DropWeapon();
     }
 
     public void EnterHalfControl()
@@ -204,8 +199,6 @@ public class BodyScript : MonoBehaviour
         shockTime = Mathf.Max(0, shockTime - dt);
         // Left to go below zero: FireScript only burns bodies whose immunity is negative.
         fireImmunityTime -= dt;
-        if (isInWater)
-            fireImmunityTime = 1;
         temporarySlowdown = Mathf.MoveTowards(temporarySlowdown, 0, dt);
         crouchAmount = Mathf.MoveTowards(crouchAmount, CanMove() && !inVehicle && upVector < -0.1f ? 1 : 0, dt * 2);
         burnIntensity = Mathf.MoveTowards(burnIntensity, 0, dt * 0.02f);

@@ -308,7 +308,6 @@ public class CharacterTests : SceneTest
         e.Death();
         Assert.Equal((1, "Enemies: 1/2", c + 60), (m.killAmount, m.killsText.text, fx.contrastAmount));
         Assert.False(e.IsConsc());
-        Assert.Single(Object.FindObjectsOfType<DroppedWeapon>());
         Run(1);
         Assert.Equal(0, e.health);
         c = fx.contrastAmount;

@@ -72,7 +72,6 @@ public class CombatTests : SceneTest
         Engine.Frame(0.02f);
         w.Shoot();
         Assert.Equal(40, head.health, 3);
-        Assert.Equal(BodyScript.RagdollState.HalfControl, head.controlState);
         Assert.Contains(head.headTransform.GetComponentsInChildren<SpriteRenderer>(), r => r.name == "gunshotwound");
         Assert.Equal(85, torso.health, 3);
         Assert.Equal(100, behind.health);
