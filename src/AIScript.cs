@@ -11,10 +11,9 @@ public class AIScript : MonoBehaviour
     public BodyScript body;
 
     public float sightRange = 20;
-    // Suspicion gained per second at the edge of sight; twice as fast up close.
-    public float noticeSpeed = 0.75f;
+    // Suspicion gained per second while the player is seen.
+    public float noticeSpeed = 1;
     public float fightDistance = 7;
-    public float giveUpTime = 20;
     public float threatMusicAmount = 0.3f;
     public bool followPlayer;
     public bool startUnarmed;
@@ -85,8 +84,7 @@ public class AIScript : MonoBehaviour
 
         if (seesPlayer && player.team != body.team)
         {
-            float dist = Vector2.Distance(pos, player.transform.position);
-            susness = Mathf.Min(1, susness + Time.deltaTime * noticeSpeed * (alerted ? 3 : 1) * (2 - dist / sightRange));
+            susness = Mathf.Min(1, susness + Time.deltaTime * noticeSpeed);
             if (susness >= 1)
             {
                 alerted = true;
@@ -111,7 +109,7 @@ public class AIScript : MonoBehaviour
         {
             timeSinceLastSeen += Time.deltaTime;
         }
-        isFighting = targetBody && targetBody.isAlive && timeSinceLastSeen < giveUpTime;
+        isFighting = targetBody && targetBody.isAlive;
 
         if (isFighting)
         {
@@ -119,8 +117,7 @@ public class AIScript : MonoBehaviour
         }
         else if (followPlayer && player)
         {
-            // Stays a couple of units behind the player.
-            targetX = player.transform.position.x - Mathf.Sign(player.transform.position.x - pos.x) * 2;
+            targetX = player.transform.position.x;
         }
 
         float dx = targetX - pos.x;
@@ -166,7 +163,7 @@ public class AIScript : MonoBehaviour
         {
             targetX = lastSeen.x;
         }
-        if (armed && (wep.ammo <= 0 || (!seesTarget && wep.ammo < wep.stats.magSize)))
+        if (armed && wep.ammo <= 0)
         {
             wep.ReloadWeapon();
         }

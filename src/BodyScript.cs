@@ -238,8 +238,6 @@ public class BodyScript : MonoBehaviour
         {
             BodyAnimator.SetFloat("speed", Mathf.Abs(rb.velocity.x));
             BodyAnimator.SetFloat("air", rb.velocity.y);
-            BodyAnimator.SetBool("grounded", grounded);
-            BodyAnimator.SetBool("crouching", isCrouching);
         }
     }
 
@@ -283,7 +281,7 @@ public class BodyScript : MonoBehaviour
         if (noLegs || inVehicle)
             return;
         float dir = CurrentState == EntityState.MoveRight ? 1 : CurrentState == EntityState.MoveLeft ? -1 : 0;
-        float cap = maxSpeed / (1 + temporarySlowdown) * (isCrouching ? 0.5f : 1);
+        float cap = maxSpeed / (1 + temporarySlowdown);
         if (dir == 0)
             rb.velocity = new Vector2(Mathf.Lerp(rb.velocity.x, 0, 10 * dt), rb.velocity.y);
         else if (rb.velocity.x * dir < cap)

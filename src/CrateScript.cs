@@ -3,7 +3,6 @@ using UnityEngine;
 public class CrateScript : MonoBehaviour
 {
     public float health = 10;
-    public AudioClip breakSound;
     bool broken;
 
     /// <summary>
@@ -19,7 +18,6 @@ public class CrateScript : MonoBehaviour
             {
                 MissionManager.main.CrateBreak();
             }
-            Sound.Play(breakSound, transform.position);
             Destroy(gameObject);
         }
     }

@@ -11,13 +11,13 @@ public class LevelLoader : MonoBehaviour
     }
 
     /// <summary>
-    /// The preset whose weapon name (or asset name) matches, or null.
+    /// The preset whose weapon name matches, or null.
     /// </summary>
     public static WeaponPreset GetWeaponByName(string name)
     {
         foreach (WeaponPreset w in AllWeapons())
         {
-            if (w.name == name || ((Object)w).name == name)
+            if (w.name == name)
             {
                 return w;
             }

@@ -63,7 +63,7 @@ public class PlayerScript : MonoBehaviour
         if (inSlowmo)
         {
             slowmoBar -= Time.unscaledDeltaTime * slowmoDrain;
-            if (slowmoBar <= 0 || !body.isAlive)
+            if (slowmoBar <= 0)
             {
                 inSlowmo = false;
             }

@@ -84,7 +84,6 @@ public class WorldTests : SceneTest
     {
         Scene();
         GameObject prefab = Asset("Crate", typeof(BoxCollider2D), typeof(CrateScript));
-        prefab.GetComponent<CrateScript>().breakSound = Resources.Load<AudioClip>("Sounds/crateBreak");
         Spawner(5, prefab);
         Run(2.1f);
         CrateScript[] crates = Object.FindObjectsOfType<CrateScript>();
@@ -97,7 +96,6 @@ public class WorldTests : SceneTest
         Run(0.02f);
         Assert.False(crates[0]);
         Assert.Equal(2, Object.FindObjectsOfType<CrateScript>().Length);
-        Assert.Equal(1, Count("Quick Audio"));
     }
 
     // J15: only the spawner's own Ground collider may overlap it, and a hidden one spawns nothing

@@ -12,10 +12,5 @@ namespace UnityEngine.Audio
             values[name] = value;
             return true;
         }
-
-        public bool GetFloat(string name, out float value)
-        {
-            return values.TryGetValue(name, out value);
-        }
     }
 }

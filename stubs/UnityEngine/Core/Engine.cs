@@ -147,19 +147,6 @@ namespace UnityEngine
 
         internal static bool InFrame => inFrame;
 
-        // Runs a callback; an exception is reported as the engine does and doesn't stop the frame.
-        internal static void Call(Action a)
-        {
-            try
-            {
-                a();
-            }
-            catch (Exception e)
-            {
-                Debug.LogException(e);
-            }
-        }
-
         internal static IEnumerable<T> All<T>() where T : Component
         {
             foreach (GameObject g in objects.ToArray())

@@ -66,13 +66,7 @@ namespace UnityEngine
             set => rotation = Quaternion.FromToRotation(Vector3.up, value);
         }
 
-        public Vector3 forward => rotation * Vector3.forward;
-
-        public Transform parent
-        {
-            get => parentT;
-            set => SetParent(value);
-        }
+        public Transform parent => parentT;
 
         public Transform root => parentT is null ? this : parentT.root;
         public int childCount => children.Count;

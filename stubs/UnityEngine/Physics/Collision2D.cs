@@ -15,11 +15,6 @@ namespace UnityEngine
             get { return collider.gameObject; }
         }
 
-        public Transform transform
-        {
-            get { return collider.transform; }
-        }
-
         public ContactPoint2D GetContact(int index)
         {
             return contact;

@@ -25,7 +25,5 @@ namespace UnityEngine
 
     public class SpringJoint2D : AnchoredJoint2D
     {
-        public float frequency = 1;
-        public float dampingRatio;
     }
 }

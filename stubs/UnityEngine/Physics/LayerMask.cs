@@ -12,16 +12,6 @@ namespace UnityEngine
 
         public int value;
 
-        public static implicit operator int(LayerMask mask)
-        {
-            return mask.value;
-        }
-
-        public static implicit operator LayerMask(int value)
-        {
-            return new LayerMask { value = value };
-        }
-
         public static int NameToLayer(string layerName)
         {
             int i = Array.IndexOf(builtIn, layerName);

@@ -31,11 +31,6 @@ namespace UnityEngine
             bools[name] = value;
         }
 
-        public bool GetBool(string name)
-        {
-            return bools.TryGetValue(name, out bool value) && value;
-        }
-
         // An instantiated copy gets its own parameters.
         internal override void ResetCopy()
         {

@@ -66,8 +66,6 @@ namespace UnityEngine
                 this.system = system;
             }
 
-            public float duration { get => system.duration; set => system.duration = value; }
-            public bool loop { get => system.loop; set => system.loop = value; }
             public MinMaxCurve startSpeed { get => system.startSpeed; set => system.startSpeed = value; }
             public MinMaxCurve startLifetime { get => system.startLifetime; set => system.startLifetime = value; }
             public MinMaxGradient startColor { get => system.startColor; set => system.startColor = value; }
@@ -116,11 +114,6 @@ namespace UnityEngine
                 }
                 system.sheetSprites[index] = sprite;
             }
-
-            public Sprite GetSprite(int index)
-            {
-                return system.sheetSprites[index];
-            }
         }
 
         public struct MinMaxCurve
@@ -140,7 +133,7 @@ namespace UnityEngine
                 constantMax = max;
             }
 
-            public float constant { get => constantMax; set => constantMax = value; }
+            public float constant => constantMax;
 
             public static implicit operator MinMaxCurve(float constant)
             {

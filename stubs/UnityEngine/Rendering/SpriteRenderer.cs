@@ -4,7 +4,6 @@ namespace UnityEngine
     public enum SpriteDrawMode
     {
         Simple,
-        Sliced,
         Tiled
     }
 

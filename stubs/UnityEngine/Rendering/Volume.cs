@@ -17,7 +17,6 @@ namespace UnityEngine.Rendering
                 }
                 return instance;
             }
-            set => instance = value;
         }
     }
 }
