@@ -166,7 +166,7 @@ namespace UnityEngine
             }
             else if (type == typeof(Sprite))
             {
-                o = Sprite.Create(new Texture2D(32, 32) { name = name }, new Rect(0, 0, 32, 32), new Vector2(0.5f, 0.5f), 32);
+                o = Sprite.Create(new Texture2D(32, 32) { name = name }, 32);
             }
             else if (type == typeof(Texture2D))
             {

@@ -3,9 +3,8 @@ namespace UnityEngine
 {
     public class Collision2D
     {
-        // collider is the other side; otherCollider is the receiver's own.
+        // collider is the other side.
         public Collider2D collider;
-        public Collider2D otherCollider;
         public Rigidbody2D rigidbody;
         public Vector2 relativeVelocity;
         internal ContactPoint2D contact;

@@ -10,8 +10,6 @@ namespace UnityEngine
         // Names the project would define in its settings get the next free index from 8 as first asked for.
         static readonly Dictionary<string, int> named = new Dictionary<string, int>();
 
-        public int value;
-
         public static int NameToLayer(string layerName)
         {
             int i = Array.IndexOf(builtIn, layerName);

@@ -226,7 +226,7 @@ namespace UnityEngine
                 if (!now.Contains((self, other)))
                 {
                     bool trigger = self.isTrigger || other.isTrigger;
-                    sends.Add((self, trigger ? "OnTriggerExit2D" : "OnCollisionExit2D", trigger ? (object)other : new Collision2D { collider = other, otherCollider = self, rigidbody = other ? other.attachedRigidbody : null }));
+                    sends.Add((self, trigger ? "OnTriggerExit2D" : "OnCollisionExit2D", trigger ? (object)other : new Collision2D { collider = other, rigidbody = other ? other.attachedRigidbody : null }));
                 }
             }
             touching = now;
@@ -258,7 +258,6 @@ namespace UnityEngine
             return new Collision2D
             {
                 collider = other.c,
-                otherCollider = self.c,
                 rigidbody = other.rb,
                 relativeVelocity = (self.rb ? self.rb.velocity : Vector2.zero) - (other.rb ? other.rb.velocity : Vector2.zero),
                 contact = new ContactPoint2D { point = (lo + hi) / 2, normal = normal }

@@ -6,8 +6,6 @@ namespace UnityEngine
     public class ParticleSystem : Component
     {
         // The module structs are views that write through to these, as in the engine.
-        float duration = 5f;
-        bool loop = true;
         MinMaxCurve startSpeed = 5f;
         MinMaxCurve startLifetime = 5f;
         MinMaxGradient startColor = Color.white;
@@ -17,32 +15,16 @@ namespace UnityEngine
 
         // A new system plays from the moment it exists, like one set to play on awake.
         bool playing = true;
-        float startTime = Time.time;
 
         public MainModule main => new MainModule(this);
         public EmissionModule emission => new EmissionModule(this);
         public TextureSheetAnimationModule textureSheetAnimation => new TextureSheetAnimationModule(this);
 
-        // A system that does not loop stops by itself once its duration has passed in game time.
-        public bool isPlaying
-        {
-            get
-            {
-                if (playing && !loop && Time.time - startTime >= duration)
-                {
-                    playing = false;
-                }
-                return playing;
-            }
-        }
+        public bool isPlaying => playing;
 
         public void Play()
         {
-            if (!isPlaying)
-            {
-                playing = true;
-                startTime = Time.time;
-            }
+            playing = true;
         }
 
         public void Stop()
@@ -54,7 +36,6 @@ namespace UnityEngine
         internal override void ResetCopy()
         {
             playing = true;
-            startTime = Time.time;
         }
 
         public struct MainModule

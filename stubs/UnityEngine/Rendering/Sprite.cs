@@ -6,7 +6,7 @@ namespace UnityEngine
         public Texture2D texture { get; private set; }
         public float pixelsPerUnit { get; private set; }
 
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
+        internal static Sprite Create(Texture2D texture, float pixelsPerUnit)
         {
             return new Sprite { texture = texture, pixelsPerUnit = pixelsPerUnit };
         }
