@@ -129,19 +129,15 @@ namespace UnityEngine
 
         internal static void MakeAsset(GameObject g)
         {
-            g.isAsset = true;
-            objects.Remove(g);
-            foreach (Component c in g.components)
+            foreach (GameObject x in Tree(g))
             {
-                if (c is MonoBehaviour m)
+                x.isAsset = true;
+                objects.Remove(x);
+                foreach (MonoBehaviour m in x.components.OfType<MonoBehaviour>())
                 {
                     scripts.Remove(m);
                     pendingStart.Remove(m);
                 }
-            }
-            foreach (Transform child in g.transform.children)
-            {
-                MakeAsset(child.gameObject);
             }
         }
 
@@ -300,11 +296,10 @@ namespace UnityEngine
 
         static void AddObjects(GameObject g)
         {
-            objects.Add(g);
-            scripts.AddRange(g.components.OfType<MonoBehaviour>());
-            foreach (Transform child in g.transform.children)
+            foreach (GameObject x in Tree(g))
             {
-                AddObjects(child.gameObject);
+                objects.Add(x);
+                scripts.AddRange(x.components.OfType<MonoBehaviour>());
             }
         }
 
@@ -469,11 +464,7 @@ namespace UnityEngine
                 Debug.LogError("Can't destroy Transform component of '" + obj.name + "'. If you want to destroy the game object, please call 'Destroy' on the game object instead.");
                 return;
             }
-            var gone = new List<GameObject>();
-            if (obj is GameObject g)
-            {
-                Collect(g, gone);
-            }
+            var gone = obj is GameObject g ? Tree(g) : new List<GameObject>();
             var comps = obj is Component single ? new List<Component> { single } : gone.SelectMany(x => x.components).ToList();
             foreach (MonoBehaviour m in comps.OfType<MonoBehaviour>())
             {
@@ -517,13 +508,10 @@ namespace UnityEngine
             obj.destroyed = true;
         }
 
-        static void Collect(GameObject g, List<GameObject> into)
+        // The object and all its descendants, parents first.
+        static List<GameObject> Tree(GameObject g)
         {
-            into.Add(g);
-            foreach (Transform child in g.transform.children)
-            {
-                Collect(child.gameObject, into);
-            }
+            return g.GetComponentsInChildren<Transform>(true).Select(t => t.gameObject).ToList();
         }
     }
 }
