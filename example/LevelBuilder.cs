@@ -154,7 +154,7 @@ public static class LevelBuilder
         WeaponScript w = Make("Weapon", new Vector2(0.6f, 0), arms.transform, typeof(SpriteRenderer)).AddComponent<WeaponScript>();
         w.body = body;
         w.stats = weapon ? weapon : MakeWeapon();
-        w.ignoredCols.AddRange(go.GetComponentsInChildren<Collider2D>());
+        w.ignoredCols.AddRange(go.GetComponentsInChildren<Collider2D>(true));
         body.weapon = w;
         body.weapons[w.stats.slot] = w.stats;
         body.currentWeapon = w.stats.slot;
