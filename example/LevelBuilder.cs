@@ -44,7 +44,10 @@ public static class LevelBuilder
         var mixer = new AudioMixerGroup { audioMixer = new AudioMixer() };
         GameObject managers = new GameObject("Managers");
         managers.SetActive(false);
-        managers.AddComponent<ResourceManager>().mixer = mixer;
+        ResourceManager resources = managers.AddComponent<ResourceManager>();
+        resources.mixer = mixer;
+        // Blank eyes for goreId 0, the only character kind the builders make.
+        resources.characterEyes = new[] { Resources.Load<Sprite>("Characters/Eyes") };
         managers.AddComponent<GameManager>();
         VolumeProfile profile = managers.AddComponent<Volume>().profile;
         profile.Add<ColorAdjustments>();
@@ -155,6 +158,9 @@ public static class LevelBuilder
         w.body = body;
         w.stats = weapon ? weapon : MakeWeapon();
         w.ignoredCols.AddRange(go.GetComponentsInChildren<Collider2D>(true));
+        // The casing particle that the weapon's prefab holds; it plays only when the reload clip calls DoCasing.
+        w.casing = Make("Casing", Vector2.zero, w.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
+        w.casing.Stop();
         body.weapon = w;
         body.weapons[w.stats.slot] = w.stats;
         body.currentWeapon = w.stats.slot;

@@ -114,6 +114,11 @@ public class AIScript : MonoBehaviour
         if (isFighting)
         {
             Fight(seesTarget);
+            // Keeps the level's fight music going while it fights the player; low-health fight music stays.
+            if (Sound.gameSound && targetBody == player)
+            {
+                Sound.gameSound.ChangeSongByType(Sound.gameSound.currentPlayingSong == Sound.SongType.FightLow ? Sound.SongType.FightLow : Sound.SongType.Fight);
+            }
         }
         else if (followPlayer && player)
         {

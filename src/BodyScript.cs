@@ -173,6 +173,8 @@ public class BodyScript : MonoBehaviour
         if (!isAlive)
             return;
         controlState = RagdollState.HalfControl;
+        // At least a second of shock; callers that want another time set it after this call.
+        shockTime = Mathf.Max(shockTime, 1);
         rb.freezeRotation = false;
         rb.velocity = lastMoveDir;
     }

@@ -96,6 +96,10 @@ public class ErrorDetector : MonoBehaviour
             if(lastLog != logString + "\n\n" + stackTrace){
                 image.SetActive(true);
                 Time.timeScale = 0;
+                // Keeps ScreenFXManager from easing time back while the popup shows.
+                if(GameManager.main){
+                    GameManager.main.paused = true;
+                }
                 errorText.text = logString + "\n\n" + stackTrace;
                 lastLog = errorText.text;
                 flavorText.text = flavorTexts[Random.Range(0,flavorTexts.Length)];

@@ -4,7 +4,7 @@ public class GlassScript : MonoBehaviour {
     public float health = 30;
     public GameObject particleToSpawn;
     public Sprite shatterSprite;
-    // SendMessage senders pass only the damage; the mark then sits at the pane's centre.
+    // Fire and vehicles send only the damage, so their mark sits at the pane's centre; bullets pass their hit point.
     public void Damage(float dmg) { Damage(dmg, transform.position); }
     /// <summary>
     /// Every hit leaves a shatter mark, even the one that breaks the glass; the mark is parented

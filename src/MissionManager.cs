@@ -315,6 +315,6 @@ public class MissionManager : MonoBehaviour
         // rankColors needs at least seven entries, one per rank.
         finalRankText.color = rankColors[rank];
         // Rounded to tenths, e.g. 73.46 becomes 73.5.
-        timeText.text = (Mathf.Round(missionTimer * 10) * 0.1f).ToString() + " seconds";
+        timeText.text = (Mathf.Round(missionTimer * 10) / 10).ToString() + " seconds";
     }
 }

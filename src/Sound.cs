@@ -135,9 +135,9 @@ public class Sound : MonoBehaviour
 
     public void ChangeSongByType(SongType type)
     {
-        // Asking for the current type does not restart the song but still resets the timer, so
-        // repeated fight calls keep fight music going.
-        if (type != currentPlayingSong)
+        // Asking for the current type does not restart a playing song but still resets the timer,
+        // so repeated fight calls keep fight music going. The level's first song starts here.
+        if (type != currentPlayingSong || !currentSource.isPlaying)
         {
             currentPlayingSong = type;
             switch (type)

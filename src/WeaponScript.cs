@@ -590,7 +590,12 @@ public class WeaponScript : MonoBehaviour
                                 // Lamps always stop the bullet.
                                 tempPens = -1;
                             } else {
-                                h.collider.gameObject.SendMessage("Damage", stats.damage, SendMessageOptions.DontRequireReceiver);
+                                // Glass marks the hit point; other receivers take only the damage.
+                                GlassScript glass;
+                                if (h.collider.TryGetComponent<GlassScript>(out glass))
+                                    glass.Damage(stats.damage, h.point);
+                                else
+                                    h.collider.gameObject.SendMessage("Damage", stats.damage, SendMessageOptions.DontRequireReceiver);
                                 Sound.Play(stats.HitSounds[Random.Range(0, stats.HitSounds.Count)], h.point);
                                 SpriteRenderer rend;
                                 if (h.collider.TryGetComponent<SpriteRenderer>(out rend)){

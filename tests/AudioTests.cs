@@ -129,16 +129,16 @@ public class AudioTests : SceneTest
         (s.Source1, s.Source2) = (go.AddComponent<AudioSource>(), go.AddComponent<AudioSource>());
         s.Source1.loop = s.Source2.loop = true;
         (s.Ambience, s.Fight, s.FightLow, s.AmbienceLow) = (new[] { Clip("amb") }, new[] { Clip("fight") }, new[] { Clip("fightLow") }, new[] { Clip("ambLow") });
-        // As a scene saves it; Awake then starts the ambience.
-        s.currentPlayingSong = Sound.SongType.Menu;
         go.SetActive(true);
         Assert.True(s.Source2.isPlaying && s.Source2.clip == Clip("amb"));
-        s.ChangeSongByType(Sound.SongType.Fight);
-        Run(1.1f);
-        Assert.True(s.Source1.isPlaying && s.Source1.clip == Clip("fight") && !s.Source2.isPlaying);
+        AIScript enemy = LevelBuilder.MakeEnemy(new Vector2(5, 0), null);
+        enemy.startUnarmed = true;
+        Run(2.2f);
+        Assert.True(enemy.isFighting && s.Source1.isPlaying && s.Source1.clip == Clip("fight") && !s.Source2.isPlaying);
         p.bodyScript.health = 30;
         Run(1.1f);
         Assert.True(s.Source2.isPlaying && s.Source2.clip == Clip("fightLow") && !s.Source1.isPlaying && s.Source2.volume > 0.29f);
+        enemy.body.Death();
         Run(10);
         Assert.Equal(Clip("ambLow"), s.Source1.clip);
         p.bodyScript.health = 100;

@@ -113,7 +113,7 @@ public class CombatTests : SceneTest
         BodyScript b = Body(9);
         Engine.Frame(0.02f);
         w.Shoot();
-        Assert.Equal("GoreChunk(Clone)", Find<ParticleSystem>().name);
+        Assert.Contains(Object.FindObjectsOfType<ParticleSystem>(), p => p.name == "GoreChunk(Clone)");
         Run(0.3f);
         Assert.False(lamp);
         Assert.Equal(50, crate.health);
@@ -180,7 +180,6 @@ public class CombatTests : SceneTest
         Assert.Equal((true, 2), (w.isReloading, w.ammo));
         Run(0.2f);
         Assert.Equal((false, 6, 1, 6), (w.isReloading, w.ammo, s.ammoAmount[1], s.weaponAmmos[1]));
-        w.casing = Make("Casing", Vector2.zero, w.transform, typeof(ParticleSystem)).GetComponent<ParticleSystem>();
         w.DoCasing();
         Assert.True(w.casing.isPlaying);
         Run(0.75f);
@@ -298,10 +297,10 @@ public class CombatTests : SceneTest
         Assert.True(b.noLegs && leg.dismembered);
         Assert.Equal(BodyScript.RagdollState.HalfControl, b.controlState);
         DismemberManager head = Cut(b.limbs.First(l => l.isCritical));
-        head.lethal = true;
+        head.lethal = head.doDeHead = true;
         head.currentDamage = 60;
         Run(0.1f);
-        Assert.False(b.isAlive);
+        Assert.True(b.deHeaded && !head && !b.isAlive);
     }
 
     // J30

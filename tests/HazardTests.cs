@@ -97,10 +97,12 @@ public class HazardTests : SceneTest
     {
         Scene();
         GameObject box = Make("Box", new Vector2(5, 0), null, typeof(BoxCollider2D), typeof(Rigidbody2D));
-        BodyScript dead = Body(0, 0), live = Body(10, 0);
+        BodyScript dead = Body(0, 5.5f), live = Body(10, 0);
         Chatter chatter = dead.limbs[0].gameObject.AddComponent<Chatter>();
         dead.Death();
         Zone(5, 0, 20, 6, typeof(Incinerator));
+        // Only the body moves; its limbs fall with it.
+        dead.rb.velocity = new Vector2(0, -30);
         Run(0.1f);
         Assert.True(!box && !chatter);
         Assert.False(dead.gameObject.activeSelf);
@@ -131,13 +133,15 @@ public class HazardTests : SceneTest
     [Fact]
     public void WaterSplashesAtItsSurfaceAndSplitsItsDamageOverTheLimbs()
     {
-        Scene();
+        MakeManagers();
+        BodyScript player = MakePlayer(new Vector2(-13, -2), null).bodyScript;
         WaterScript w = Zone(0, 0, 20, 10, typeof(BuoyancyEffector2D), typeof(WaterScript)).GetComponent<WaterScript>();
         w.GetComponent<BuoyancyEffector2D>().surfaceLevel = 5;
         w.SplashObject = Make("Splash", Vector2.zero, null, typeof(ParticleSystem));
         w.damagePerSecond = 40;
         BodyScript diver = Body(-5, 7), deep = Body(5, -2);
         Move(diver, -10);
+        Engine.SetKey(KeyCode.D, true);
         Run(0.4f);
         ParticleSystem[] splashes = Object.FindObjectsOfType<ParticleSystem>().Where(p => p.name == "Splash(Clone)").ToArray();
         Assert.Equal(5, splashes.Length);
@@ -147,6 +151,7 @@ public class HazardTests : SceneTest
         Move(diver, 0);
         Run(1.2f);
         Assert.Equal(38.4f, deep.health, 1);
+        Assert.Equal(57.3f, player.health, 1);
         Move(diver, 10);
         Run(0.4f);
         Assert.Equal(1, Count("Quick Audio"));
@@ -241,6 +246,8 @@ public class HazardTests : SceneTest
         Assert.Equal(100, thrower.health);
         Assert.Equal(60, near.body.health, 0);
         Assert.True(near.body.rb.velocity.x > 5);
+        Run(0.5f);
+        Assert.Equal(BodyScript.RagdollState.HalfControl, near.body.controlState);
         Assert.True(near.alerted && far.alerted);
         Assert.Equal(Object.FindObjectsOfType<SpriteRenderer>().Single(r => r.name == "FloorCrack(Clone)").transform.position.x, near.targetX);
         Assert.Equal(20, far.targetX);

@@ -38,13 +38,13 @@ public class MissionTests : SceneTest
         Object.FindObjectsOfType<AIScript>()[0].body.Death();
         Assert.Equal("Enemies: 1/2", m.killsText.text);
         music.SwitchMusic(Resources.Load<AudioClip>("Sounds/level"), 10);
-        Run(0.2f);
+        Run(2.1f);
         (m.hitShots, m.missedShots, m.headShots, m.damageDealt, m.damageReceived) = (9, 1, 3, 300, 100);
         m.FinishMission();
         m.killAmount = 2;
         m.FinishMission();
         Assert.True(m.finishScreen.activeSelf && PlayerScript.player.missFinished);
-        Assert.Equal("1/2 kills|Damage ratio: 75%|Accuracy: 90%|Headshot ratio: 33%|Total performance:50%|D|Your performance is undesirable.|0.2 seconds",
+        Assert.Equal("1/2 kills|Damage ratio: 75%|Accuracy: 90%|Headshot ratio: 33%|Total performance:50%|D|Your performance is undesirable.|2.1 seconds",
             string.Join("|", new[] { m.finalKillsText, m.damageText, m.shotsText, m.headshotsText, m.performanceText, m.finalRankText, m.finalToNextText, m.timeText }.Select(t => t.text)));
         Assert.Equal(music.finishClips[0], music.source.clip);
         Run(0.6f);
@@ -138,19 +138,28 @@ public class MissionTests : SceneTest
         Engine.SetKey(key, false);
     }
 
+    class Thrower : MonoBehaviour
+    {
+        void Update() => throw new InvalidOperationException("boom");
+    }
+
     // J42
     [Fact]
     public void ErrorDetectorShowsTheFirstErrorPausesCopiesClosesAndRestarts()
     {
         ErrorDetector d = Detector();
+        LevelBuilder.MakeManagers();
+        LevelBuilder.MakePlayer(Vector2.zero, null);
         Engine.Frame(0.02f);
         Debug.Log("note");
         Debug.LogWarning("careful");
         Assert.False(d.image.activeSelf);
-        Exception ex = Record.Exception((Action)(() => throw new InvalidOperationException("boom")));
-        Debug.LogException(ex);
-        Debug.LogError("later");
+        GameObject thrower = new GameObject("Thrower", typeof(Thrower));
         Engine.Frame(0.02f);
+        Debug.LogError("later");
+        float time = Time.time;
+        Run(0.5f);
+        Assert.Equal(time, Time.time);
         Assert.True(d.image.activeSelf && d.GetComponent<AudioSource>().isPlaying);
         Assert.StartsWith("InvalidOperationException: boom\n\n", d.errorText.text);
         Assert.Contains("at MissionTests.", d.errorText.text);
@@ -160,7 +169,9 @@ public class MissionTests : SceneTest
         Assert.Equal(d.errorText.text, GUIUtility.systemCopyBuffer);
         Key(KeyCode.Semicolon);
         Assert.True(!d.image.activeSelf && Time.timeScale == 1);
-        Debug.LogException(ex);
+        // The same error again does not reopen it.
+        Engine.Frame(0.02f);
+        Object.Destroy(thrower);
         exceptions.Clear();
         Assert.False(d.image.activeSelf);
         Debug.LogError("fresh");

@@ -58,12 +58,13 @@ public class WorldTests : SceneTest
         GlassScript glass = Box("Glass", 5, 0.4f, 0.2f, 3, false, typeof(SpriteRenderer)).AddComponent<GlassScript>();
         glass.health = 40;
         glass.particleToSpawn = Asset("Shards");
-        Engine.SetMousePosition(ToScreen(new Vector2(5, 0.4f)));
+        Engine.SetMousePosition(ToScreen(new Vector2(5, 1.4f)));
         Run(0.5f);
         Engine.SetMouseButton(0, true);
         Run(0.02f);
         Assert.Equal(10, glass.health, 3);
-        Assert.True(Has(glass, "GlassShatter"));
+        // The mark sits at the hit's height, about 1 above the pane's centre.
+        Assert.Equal(1, glass.transform.GetChild(0).localPosition.y, 0);
         Object.Instantiate(Resources.Load<GameObject>("Spawnables/FireParticle"), new Vector2(5, 0), Quaternion.identity).GetComponent<FireScript>().fuel = 10;
         Run(3.5f);
         Assert.False(glass);

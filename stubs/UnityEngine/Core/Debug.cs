@@ -20,7 +20,11 @@ namespace UnityEngine
 
         public static void LogException(Exception exception)
         {
-            Application.Report(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception);
+            // The trace ends where the stand-in called the script: its reflection frames differ between
+            // a method's first call and later ones, so a repeated error would read differently.
+            string[] lines = (exception.StackTrace ?? "").Split('\n');
+            int end = Array.FindIndex(lines, l => l.Contains(" System.Reflection.") || l.Contains(" InvokeStub_") || l.Contains(" UnityEngine.Engine.Step("));
+            Application.Report(exception.GetType().Name + ": " + exception.Message, string.Join("\n", end < 0 ? lines : lines[..end]), LogType.Exception);
         }
 
         static void Send(object message, LogType type)

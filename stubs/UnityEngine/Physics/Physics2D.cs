@@ -186,7 +186,7 @@ namespace UnityEngine
                     rb.Step(dt);
                 }
             }
-            // Parents first, so each body ends at its own world pose rather than being carried by a moved parent.
+            // Parents first: a dynamic body keeps its own world pose, a kinematic one is carried by its moved parent.
             bodies.Sort((x, y) => x.depth.CompareTo(y.depth));
             foreach (var b in bodies)
             {

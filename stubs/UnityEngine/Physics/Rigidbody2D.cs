@@ -21,8 +21,8 @@ namespace UnityEngine
         public bool simulated = true;
         public RigidbodyConstraints2D constraints;
         public RigidbodyInterpolation2D interpolation;
-        Vector2 force, nextPos;
-        float torque, rot, nextRot, moveRot;
+        Vector2 force, nextPos, stepPos;
+        float torque, rot, nextRot, moveRot, stepRot;
         bool moveRotSet;
 
         public bool freezeRotation
@@ -122,13 +122,21 @@ namespace UnityEngine
             {
                 angularVelocity = 0;
             }
-            nextPos = (Vector2)transform.position + velocity * dt;
-            nextRot = moveRotSet ? moveRot : rotation + angularVelocity * dt;
-            moveRotSet = false;
+            stepPos = transform.position;
+            stepRot = rotation;
+            nextPos = stepPos + velocity * dt;
+            nextRot = moveRotSet ? moveRot : stepRot + angularVelocity * dt;
         }
 
         internal void Place()
         {
+            if (isKinematic)
+            {
+                // Carried by a parent placed before it, then moved on from there by its own velocity.
+                nextPos += (Vector2)transform.position - stepPos;
+                nextRot += moveRotSet ? 0 : Mathf.DeltaAngle(stepRot, rotation);
+            }
+            moveRotSet = false;
             transform.position = new Vector3(nextPos.x, nextPos.y, transform.position.z);
             rotation = nextRot;
         }
