@@ -105,7 +105,7 @@ public class DroneScript : MonoBehaviour {
 			// speed.
 			if (!col.gameObject.GetComponent <LimbScript>()) {
 				if (speed > 5) {
-					health -= speed * .8f;
+					Damage (speed * .8f);
 					Sound.Play(impactSound, transform.position, false, true);
 				}
 			}

@@ -75,7 +75,7 @@ public class ExplosionHandler : MonoBehaviour
                             }
 
                             //Instantiate smoke shit
-                            if(limb.body.limbs.Count > 7){
+                            if(limb.body.limbs.Count > 8){
 
                                 GameObject particles = Instantiate(Resources.Load<GameObject>("Spawnables/SmokeBodyExplosion"), limb.body.limbs[8].transform);
                                 particles.transform.localPosition = Vector3.zero;
@@ -116,7 +116,7 @@ public class ExplosionHandler : MonoBehaviour
                                     }
                                 }
                                 
-                                if(body.limbs.Count > 7){
+                                if(body.limbs.Count > 8){
 
                                     GameObject particles = Instantiate(Resources.Load<GameObject>("Spawnables/SmokeBodyExplosion"), body.limbs[8].transform);
                                     particles.transform.localPosition = Vector3.zero;
@@ -170,9 +170,9 @@ public class ExplosionHandler : MonoBehaviour
                     NewMusicManager.main.intensity += 0.25f;
                 }
             }
-            // Tinnitus grows as the player gets closer, 15 minus the distance, so beyond 15 units
-            // the added amount is negative.
-            PlayerScript.player.actTin += 15f - Vector2.Distance(PlayerScript.player.bodyScript.transform.position, pos);
+            // Tinnitus grows as the player gets closer, 15 minus the distance; beyond 15 units
+            // nothing is added.
+            PlayerScript.player.actTin += Mathf.Max(0, 15f - Vector2.Distance(PlayerScript.player.bodyScript.transform.position, pos));
         }
 
         Sound.Play(sound, pos, false, true, null, 1f, 1f);

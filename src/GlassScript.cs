@@ -19,9 +19,9 @@ public class GlassScript : MonoBehaviour {
         shatter.GetComponent<SpriteRenderer>().material = Resources.Load<Material>("BaseSpriteMaterial");
         shatter.transform.SetParent(transform);
         shatter.transform.rotation = transform.rotation;
-        // Only the bullet's offset along world up is kept, so a mark sits at hit height on the
-        // pane's centre line.
-        shatter.transform.localPosition = Vector3.Project(bulletPos - transform.position, Vector3.up);
+        // Only the bullet's offset along the pane's own up axis is kept, so a mark sits at hit
+        // height on the pane's centre line.
+        shatter.transform.localPosition = Vector3.Project(transform.InverseTransformPoint(bulletPos), Vector3.up);
         if (health <= 0) {
             // The particle object is destroyed 20 seconds after spawning.
             Destroy(Instantiate(particleToSpawn, transform.position, transform.rotation), 20);

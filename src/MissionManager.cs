@@ -104,7 +104,7 @@ public class MissionManager : MonoBehaviour
                 curSeeTime += Time.unscaledDeltaTime;
                 if (curSeeTime > 3)
                 {
-                    blackImg.color = new Color(0, 0, 0, blackImg.color.a + Time.deltaTime * 2);
+                    blackImg.color = new Color(0, 0, 0, blackImg.color.a + Time.unscaledDeltaTime * 2);
                     if (blackImg.color.a >= 1)
                     {
                         curSeeTime = 0;
@@ -117,12 +117,12 @@ public class MissionManager : MonoBehaviour
                 }
                 else
                 {
-                    blackImg.color = new Color(0, 0, 0, blackImg.color.a - Time.deltaTime * 2);
+                    blackImg.color = new Color(0, 0, 0, blackImg.color.a - Time.unscaledDeltaTime * 2);
                 }
             }
             else if (finishTime > 0)
             {
-                blackImg.color = new Color(0, 0, 0, blackImg.color.a + Time.deltaTime * 2);
+                blackImg.color = new Color(0, 0, 0, blackImg.color.a + Time.unscaledDeltaTime * 2);
             }
 
             if (Input.GetKeyDown(KeyCode.Return))

@@ -195,7 +195,7 @@ public class NewMusicManager : MonoBehaviour
 	}
     /// <summary>
     /// Keeps only existing sources whose clip belongs to a random progression of the current track,
-    /// in that progression's clip order. No sources are created.
+    /// in that progression's clip order, and destroys the rest. No sources are created.
     /// </summary>
     public void ShuffleLayers()
 	{
@@ -215,7 +215,15 @@ public class NewMusicManager : MonoBehaviour
                 }
             }
         }
+        foreach (AudioSource item in sources)
+        {
+            if (!sourcesLayers.Contains(item))
+            {
+                Destroy(item);
+            }
+        }
         sources = sourcesLayers;
+        layerAmount = sources.Count;
     }
     /// <summary>
     /// Destroys the current layers and starts a random progression of a random combat track.

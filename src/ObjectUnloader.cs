@@ -5,6 +5,7 @@ public class ObjectUnloader : MonoBehaviour
     Rigidbody2D rb;
     SpriteRenderer sprite;
     CrateScript crate;
+    RigidbodyConstraints2D constraints;
     byte checkTimer;
     /// <summary>
     /// Both are squared distances, compared against the squared distance to the camera. Past dist
@@ -17,6 +18,10 @@ public class ObjectUnloader : MonoBehaviour
         rb = GetComponent<Rigidbody2D>();
         sprite = GetComponent<SpriteRenderer>();
         crate = GetComponent<CrateScript>();
+        if (rb)
+        {
+            constraints = rb.constraints;
+        }
         // Random offset spreads checks across frames. A start of 0 wraps to 255 on the first
         // decrement, so that object's first recheck waits 255 frames.
         checkTimer = (byte)Random.Range(0, 20);
@@ -35,10 +40,10 @@ public class ObjectUnloader : MonoBehaviour
             }
             else
             {
-                // Constraints are cleared and the body woken only if this script froze it.
+                // The body's own constraints are restored and the body woken only if this script froze it.
                 if (rb.constraints == RigidbodyConstraints2D.FreezeAll)
                 {
-                    rb.constraints = RigidbodyConstraints2D.None;
+                    rb.constraints = constraints;
                     rb.WakeUp();
                 }
             }

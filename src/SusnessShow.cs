@@ -84,11 +84,11 @@ public class SusnessShow : MonoBehaviour
         if (squareIn)
         {
             // The bars are separate objects, so they are cleaned up here.
-            Destroy(squareIn);
+            Destroy(squareIn.gameObject);
         }
         if (squareOut)
         {
-            Destroy(squareOut);
+            Destroy(squareOut.gameObject);
         }
     }
 

@@ -19,10 +19,11 @@ public class TeleportZone : MonoBehaviour
         List<BodyScript> otherBodies = new List<BodyScript>();
         foreach (var col in cols)
         {
-            // A body is found both through its own collider and through its limbs, so it may be
-            // moved twice.
-            if (col.TryGetComponent(out BodyScript bs))
+            // A body is found both through its own collider and through its limbs; the list
+            // stops it from being moved twice.
+            if (col.TryGetComponent(out BodyScript bs) && !otherBodies.Contains(bs))
             {
+                otherBodies.Add(bs);
                 bs.transform.position = teleportPoint.transform.position;
                 if (bs.isPlayer)
                 {

@@ -66,9 +66,7 @@ public class VehiclePart : MonoBehaviour
                 Destroy(spark, 3);
             }
 
-            // Health is lowered here and again inside Damage, so the part loses twice the scaled
-            // impact while the vehicle loses it once.
-            health -= impactVelocity * vehicle.impactDamageMult;
+            // Damage lowers the part's health, and the vehicle's too.
             Damage(impactVelocity * vehicle.impactDamageMult);
 
             //small hit to driver

@@ -373,11 +373,11 @@ public class WeaponScript : MonoBehaviour
                                 }
 
                                 // Hitting the limb instead of body due to accuracy(if they are crouching)
-                                LimbScript closestLimb = bodd.GetClosestLimb(h.point + (Vector2)transform.right * 0.1f);
+                                LimbScript closestLimb = bodd.GetClosestLimb(h.point + (Vector2)transform.right * 0.1f * invert);
 
                                 // Spill shit
                                 closestLimb.BloodDrop();
-                                closestLimb.DoWallDrop(transform.right);
+                                closestLimb.DoWallDrop(transform.right * invert);
 
                                 // Crouch on hit
                                 if (bodd.crouchAmount < 0.4f)
@@ -463,7 +463,7 @@ public class WeaponScript : MonoBehaviour
 
                                 // Shoving
                                 if (bodd.controlState != BodyScript.RagdollState.FullControl){
-                                    closestLimb.rb.AddForceAtPosition(transform.right * stats.knockback * 1.65f, h.point, ForceMode2D.Impulse);
+                                    closestLimb.rb.AddForceAtPosition(transform.right * invert * stats.knockback * 1.65f, h.point, ForceMode2D.Impulse);
                                 }
 
                                 // Shkply Camera
@@ -537,7 +537,7 @@ public class WeaponScript : MonoBehaviour
                                     limb.body.DoGrunt();
                                 }
                                 limb.BloodDrop();
-                                limb.DoWallDrop(transform.right);
+                                limb.DoWallDrop(transform.right * invert);
 
                                 // Wound
                                 GameObject splash = stats.bloodSplash;

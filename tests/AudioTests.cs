@@ -88,18 +88,22 @@ public class AudioTests : SceneTest
         ai.body.Death();
         Run(2);
         Assert.Equal(before - 0.1f, music.intensity, 2);
+        // The reshuffle's progression drops the third layer.
+        music.combatTracks[0].progressions = new[] { new Progression { Clips = clips.Take(2).ToArray() } };
         Run(8);
         Assert.Equal(1, shuffles);
+        AudioSource[] kept = go.GetComponents<AudioSource>();
+        Assert.Equal(clips.Take(2), kept.Select(l => l.clip));
         p.observed = true;
         Engine.SetKey(KeyCode.N, true);
         Run(0.1f);
-        Assert.Equal(layers, go.GetComponents<AudioSource>());
+        Assert.Equal(kept, go.GetComponents<AudioSource>());
         p.observed = false;
         Engine.SetKey(KeyCode.N, false);
         Engine.Frame(0.02f);
         Engine.SetKey(KeyCode.N, true);
         Engine.Frame(0.02f);
-        Assert.Equal(3, go.GetComponents<AudioSource>().Except(layers).Count());
+        Assert.Equal(2, go.GetComponents<AudioSource>().Except(layers).Count());
         Assert.All(layers, l => Assert.False(l));
         music.Observify();
         Engine.Frame(0.02f);

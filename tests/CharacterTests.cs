@@ -111,7 +111,9 @@ public class CharacterTests : SceneTest
         Assert.True(d.transform.position.x > 2);
         d.Damage(20);
         Assert.True(d);
-        d.Damage(20);
+        // A hard crash that takes the rest of its health breaks it.
+        MakeGround(d.transform.position + Vector3.down * 1.5f, new Vector2(4, 1));
+        d.GetComponent<Rigidbody2D>().velocity = new Vector2(0, -20);
         Run(0.1f);
         Assert.False(d || d.deactiveOnDeath[0].activeSelf);
         Assert.Same(d.deadSprite, dg.GetComponent<SpriteRenderer>().sprite);
@@ -168,6 +170,7 @@ public class CharacterTests : SceneTest
         v.mainPart.rb.velocity = new Vector2(0, -40);
         Engine.Frame(0.02f);
         Assert.Equal(460, v.health, 0);
+        Assert.Equal(260, v.mainPart.health, 0);
         Assert.False(b.inVehicle || v.occupant);
         Assert.True(b.health < 1000);
         Assert.Equal(10, b.rb.velocity.magnitude, 1);

@@ -75,6 +75,15 @@ public class CombatTests : SceneTest
         Assert.Contains(head.headTransform.GetComponentsInChildren<SpriteRenderer>(), r => r.name == "gunshotwound");
         Assert.Equal(85, torso.health, 3);
         Assert.Equal(100, behind.health);
+        // Facing left, the shot shoves a knocked-down body's hit limb on to the left.
+        gun.knockback = 5;
+        BodyScript knocked = Body(-5);
+        knocked.limbs.ForEach(l => (l.rb.isKinematic, l.rb.gravityScale) = (false, 0));
+        w.body.SwitchDir(false);
+        Run(0.5f);
+        knocked.EnterHalfControl();
+        w.Shoot();
+        Assert.True(knocked.limbs.Sum(l => l.rb.velocity.x) < 0);
     }
 
     // J25

@@ -261,11 +261,21 @@ public class HazardTests : SceneTest
     {
         Scene();
         // Only the head of the first is in range.
-        BodyScript immune = Body(0, -6.1f), hidden = Body(-3, 0);
+        BodyScript immune = Body(0, -6.1f), hidden = Body(-3, 0), open = Body(2, 0);
         immune.fireImmune = true;
+        // Eight limbs, one short of the one that holds the smoke; the first is hit through a
+        // limb, the second through its own collider.
+        foreach (BodyScript b in new[] { immune, open })
+        {
+            b.limbs.AddRange(b.limbs.ToArray());
+        }
         MakeGround(new Vector2(-1.5f, 0), new Vector2(0.5f, 6));
+        PlayerScript.player.actTin = 10;
         ExplosionHandler.CreateExplosion(null, Vector2.zero, 5, 10, 40, 0, null);
         Assert.Equal(92, immune.health);
         Assert.Equal(100, hidden.health);
+        Assert.Equal(60, open.health);
+        // The player is 30 units away: no tinnitus is added, and none taken.
+        Assert.Equal(10, PlayerScript.player.actTin);
     }
 }

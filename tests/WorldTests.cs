@@ -135,7 +135,7 @@ public class WorldTests : SceneTest
         return rb;
     }
 
-    // J17: past 40 units an object stops and hides, past 60 it also freezes; its own constraints are left alone
+    // J17: past 40 units an object stops and hides, past 60 it also freezes; its own constraints come back
     [Fact]
     public void FarObjectsStopHideAndFreezeThenComeBack()
     {
@@ -159,7 +159,7 @@ public class WorldTests : SceneTest
             Assert.True(rb.GetComponent<SpriteRenderer>().enabled);
             Assert.True(rb.GetComponent<CrateScript>().enabled);
         }
-        Assert.Equal(RigidbodyConstraints2D.None, far.constraints);
+        Assert.Equal(RigidbodyConstraints2D.FreezeRotation, far.constraints);
         Assert.Equal(RigidbodyConstraints2D.FreezeRotation, mid.constraints);
     }
 

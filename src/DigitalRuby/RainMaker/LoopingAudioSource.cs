@@ -77,8 +77,9 @@ namespace DigitalRuby.RainMaker
             {
                 // Each frame the volume moves deltaTime of the remaining gap toward the target. At
                 // 0.02 seconds per frame, fading from 1 toward 0 gives 0.98. Without per-frame
-                // calls there is no fade and no stop.
-                if ((AudioSource.volume = Mathf.Lerp(AudioSource.volume, TargetVolume, Time.deltaTime)) == 0.0f)
+                // calls there is no fade and no stop. The gap never closes exactly, so a fade to
+                // zero stops once it is inaudible.
+                if ((AudioSource.volume = Mathf.Lerp(AudioSource.volume, TargetVolume, Time.deltaTime)) < 0.001f && TargetVolume == 0.0f)
                 {
                     AudioSource.Stop();
                 }
