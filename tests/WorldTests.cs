@@ -158,9 +158,8 @@ public class WorldTests : SceneTest
             Assert.True(rb.simulated);
             Assert.True(rb.GetComponent<SpriteRenderer>().enabled);
             Assert.True(rb.GetComponent<CrateScript>().enabled);
+            Assert.Equal(RigidbodyConstraints2D.FreezeRotation, rb.constraints);
         }
-        Assert.Equal(RigidbodyConstraints2D.FreezeRotation, far.constraints);
-        Assert.Equal(RigidbodyConstraints2D.FreezeRotation, mid.constraints);
     }
 
     static SnowyObject Snowy(float x, bool ground = false)
