@@ -15,7 +15,6 @@ public class AudioTests : SceneTest
         return LevelBuilder.MakePlayer(Vector2.zero, null);
     }
 
-    // J46
     [Fact]
     public void ScreenFXFollowsKillsTeleportsSlowmoSwapsAndDeaths()
     {
@@ -63,7 +62,6 @@ public class AudioTests : SceneTest
         Assert.True(Time.timeScale < 0.05f);
     }
 
-    // J47
     [Fact]
     public void MusicLayersOpenWithThreatDecayReshuffleSkipAndTurnScary()
     {
@@ -114,7 +112,6 @@ public class AudioTests : SceneTest
         Assert.True(!simple.enabled && !simple.GetComponent<AudioSource>());
     }
 
-    // J48
     [Fact]
     public void SoundPlaysOneShotsAndCrossfadesLevelMusicByHealth()
     {

@@ -52,7 +52,6 @@ public class CharacterTests : SceneTest
         return w;
     }
 
-    // J31
     [Fact]
     public void FightingVelvetSpitsPastItsTeamAndSlowsThePlayer()
     {
@@ -69,7 +68,6 @@ public class CharacterTests : SceneTest
         Assert.False(Shows(mate, w.bodySprite));
     }
 
-    // J31
     [Fact]
     public void PlayerSpitOnKeySticksToTheGroundOncePerCooldown()
     {
@@ -86,7 +84,6 @@ public class CharacterTests : SceneTest
         Assert.Equal(1000, p.bodyScript.health, 0);
     }
 
-    // J32
     [Fact]
     public void DroneHoversChasesAnotherTeamAndBreaks()
     {
@@ -119,7 +116,6 @@ public class CharacterTests : SceneTest
         Assert.Same(d.deadSprite, dg.GetComponent<SpriteRenderer>().sprite);
     }
 
-    // J33
     [Fact]
     public void PlayerDrivesBrakesCrashesOutAndTheVehicleSmokesAndExplodes()
     {
@@ -188,7 +184,6 @@ public class CharacterTests : SceneTest
         Assert.Equal(0.25f, v.wheels[0].GetComponent<SpriteRenderer>().color.g);
     }
 
-    // J34
     [Fact]
     public void CustJointKeepsTheLimbOnItsConnectionAndMirrorsWithTheBody()
     {
@@ -212,7 +207,6 @@ public class CharacterTests : SceneTest
         Assert.InRange(limb.transform.eulerAngles.z, 170, 190);
     }
 
-    // J35
     [Fact]
     public void SharkIsStrongerInWaterAndIckeRagesAsStaminaFalls()
     {
@@ -235,7 +229,6 @@ public class CharacterTests : SceneTest
         Assert.Equal((7f, 1f), (icke.maxSpeed, icke.aimSpeedMult));
     }
 
-    // J36
     [Fact]
     public void FaceFollowsTheBodyAndAiState()
     {
@@ -268,7 +261,6 @@ public class CharacterTests : SceneTest
         }
     }
 
-    // J37
     [Fact]
     public void SuspicionBarFillsAboveTheHeadThenFadesWhenAlerted()
     {
@@ -287,7 +279,6 @@ public class CharacterTests : SceneTest
         Assert.True(bars[1].color.a < 0.05f);
     }
 
-    // J38
     [Fact]
     public void DamageKillsOnceCountsOnceAndAKnockedBodyStandsUpAgain()
     {
@@ -322,7 +313,6 @@ public class CharacterTests : SceneTest
         Assert.True(Time.timeScale < 0.1f);
     }
 
-    // J38
     [Fact]
     public void EnemyGrowsSuspiciousThenAimsShootsAndReloads()
     {
@@ -343,7 +333,6 @@ public class CharacterTests : SceneTest
         Assert.Equal(0, away.susness);
     }
 
-    // J38
     [Fact]
     public void PlayerKeysMoveAimFireReloadPickUpAndSlowTime()
     {

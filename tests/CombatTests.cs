@@ -33,7 +33,6 @@ public class CombatTests : SceneTest
 
     static T Find<T>() where T : Object => Object.FindObjectsOfType<T>().Single();
 
-    // J25
     [Fact]
     public void PlayerShotHurtsCountsAndAlertsEnemiesInRange()
     {
@@ -61,7 +60,6 @@ public class CombatTests : SceneTest
         Assert.Equal(dmg, Find<DamageNumber>().value, 2);
     }
 
-    // J25
     [Fact]
     public void PenetratingShotCritsAHeadThenHalvesIntoTheNextBodyAndStops()
     {
@@ -86,7 +84,6 @@ public class CombatTests : SceneTest
         Assert.True(knocked.limbs.Sum(l => l.rb.velocity.x) < 0);
     }
 
-    // J25
     [Fact]
     public void SameTeamHitEndsTheShotButGoodGuysShootThroughAlliedBodies()
     {
@@ -104,7 +101,6 @@ public class CombatTests : SceneTest
         Assert.Equal((3, 70f), (s.weapon.ammo, foe.health));
     }
 
-    // J25
     [Fact]
     public void LampsAndSceneryStopTheBulletWhileWaterOnlySplashes()
     {
@@ -130,7 +126,6 @@ public class CombatTests : SceneTest
         Assert.Equal((20f, 100f), (crate.health, b.health));
     }
 
-    // J25
     [Fact]
     public void RefusedShotCostsNoAmmoAndNoCooldown()
     {
@@ -151,7 +146,6 @@ public class CombatTests : SceneTest
         Assert.Equal((5, cool), (w.ammo, w.cooldown));
     }
 
-    // J25
     [Fact]
     public void LauncherThrowsAGrenadeThatPassesItsThrower()
     {
@@ -175,7 +169,6 @@ public class CombatTests : SceneTest
         Assert.Equal(3.6f, n.transform.position.x, 1);
     }
 
-    // J26
     [Fact]
     public void ReloadRefillsFromReserveWithoutMakingRoundsAndDropsACasing()
     {
@@ -195,7 +188,6 @@ public class CombatTests : SceneTest
         Assert.Contains(Object.FindObjectsOfType<AudioSource>(), a => a.isPlaying && a.volume == 0.25f);
     }
 
-    // J26
     [Fact]
     public void ReloadTakesSingleRoundsIsCancelledByFiringEndsEarlyAndNeedsRoomAndReserve()
     {
@@ -229,7 +221,6 @@ public class CombatTests : SceneTest
         return d;
     }
 
-    // J27
     [Fact]
     public void PickingUpSwapsTheHeldWeaponAndTouchingTakesAmmo()
     {
@@ -253,7 +244,6 @@ public class CombatTests : SceneTest
         Assert.False(dup);
     }
 
-    // J28
     [Fact]
     public void BackShowsTheTwoWeaponsNotInHand()
     {
@@ -284,7 +274,6 @@ public class CombatTests : SceneTest
         return d;
     }
 
-    // J29
     [Fact]
     public void EnoughDamageCutsALimbOffOnce()
     {
@@ -312,7 +301,6 @@ public class CombatTests : SceneTest
         Assert.True(b.deHeaded && !head && !b.isAlive);
     }
 
-    // J30
     [Fact]
     public void DamageNumberShowsTheRoundedDamageRisesAndVanishes()
     {

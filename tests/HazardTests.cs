@@ -63,7 +63,6 @@ public class HazardTests : SceneTest
         return head;
     }
 
-    // J8
     [Fact]
     public void KillZoneKillsALimbThatEntersAndGibsTheHead()
     {
@@ -76,7 +75,6 @@ public class HazardTests : SceneTest
         Assert.True(head.dismembered && b.deHeaded);
     }
 
-    // J8
     [Fact]
     public void KillZoneKillsAndGibsABodyColliderButSparesADismemberedLimb()
     {
@@ -91,7 +89,6 @@ public class HazardTests : SceneTest
         Assert.True(cut.isAlive);
     }
 
-    // J9
     [Fact]
     public void IncineratorDestroysLooseObjectsHidesTheDeadAndBurnsTheLiving()
     {
@@ -109,7 +106,6 @@ public class HazardTests : SceneTest
         Assert.Equal(86.5f, live.health, 1);
     }
 
-    // J9
     [Fact]
     public void IncineratorSparesKinematicAndCosmeticObjectsDeadPlayersAndLevitators()
     {
@@ -129,7 +125,6 @@ public class HazardTests : SceneTest
         Assert.True(deadPlayer.gameObject.activeSelf && lev.gameObject.activeSelf);
     }
 
-    // J10
     [Fact]
     public void WaterSplashesAtItsSurfaceAndSplitsItsDamageOverTheLimbs()
     {
@@ -158,7 +153,6 @@ public class HazardTests : SceneTest
         Assert.Equal(0, Count("Splash(Clone)"));
     }
 
-    // J11
     [Fact]
     public void OxygenlessAreaEmptiesTheOxygenOfATrunkOrHeadInside()
     {
@@ -176,7 +170,6 @@ public class HazardTests : SceneTest
         Assert.True(trunk.health < 96);
     }
 
-    // J12
     [Fact]
     public void FireBurnsBodiesAndLimbsNearItAndSetsThemAlight()
     {
@@ -193,7 +186,6 @@ public class HazardTests : SceneTest
         Assert.All(lit, f => Assert.True(!f.canIgnite && f.damageMult == 0.1f));
     }
 
-    // J12
     [Fact]
     public void FireSparesTheFireImmuneBurnsOutAndGoesOutInWater()
     {
@@ -212,7 +204,6 @@ public class HazardTests : SceneTest
         Assert.True(!spent.gameObject && !wet.gameObject);
     }
 
-    // J13
     [Fact]
     public void ThrownGrenadeExplodesOnContactPushingHurtingBurningCrackingAndAlerting()
     {
@@ -255,7 +246,6 @@ public class HazardTests : SceneTest
         Assert.Equal(1, Count("BackgroundCrack"));
     }
 
-    // J13
     [Fact]
     public void ExplosionTakesAFifthFromTheFireImmuneAndNothingBehindGround()
     {

@@ -69,7 +69,6 @@ public class LevelLogicTests : SceneTest
         return MakeEnemy(new Vector2(x, 0), null, true, team).GetComponentInChildren<BodyScript>();
     }
 
-    // J1
     [Fact]
     public void DelayedTriggerRelaysOnceAfterItsDelayRestartedByARepeat()
     {
@@ -89,7 +88,6 @@ public class LevelLogicTests : SceneTest
         Assert.Equal(3, p.ids.Count);
     }
 
-    // J2
     [Fact]
     public void TimedTriggerFiresEachCycleAfterItsOffsetAndItsIdPausesIt()
     {
@@ -114,7 +112,6 @@ public class LevelLogicTests : SceneTest
         Assert.Equal(new[] { 2, 2, 1, 1, 2 }, p.ids);
     }
 
-    // J3
     [Fact]
     public void DoorSlidesToTheOtherPointStopsAndRestartsWhenThePointMoves()
     {
@@ -142,7 +139,6 @@ public class LevelLogicTests : SceneTest
         Assert.Equal(4, d.transform.position.y);
     }
 
-    // J3
     [Fact]
     public void DoorSnapsAtItsPoint()
     {
@@ -156,7 +152,6 @@ public class LevelLogicTests : SceneTest
         Assert.Equal(1, d.transform.childCount);
     }
 
-    // J4
     [Fact]
     public void GravityTriggerSetsBothGravities()
     {
@@ -168,7 +163,6 @@ public class LevelLogicTests : SceneTest
         Assert.Equal(new Vector3(1, 5, 0), Physics.gravity);
     }
 
-    // J5
     [Fact]
     public void WeatherChangerSetsRainSnowAndFogAndTheRainLoopFades()
     {
@@ -204,7 +198,6 @@ public class LevelLogicTests : SceneTest
         Assert.InRange(loop.volume, 0.2f, 0.35f);
     }
 
-    // J6
     [Fact]
     public void SpecialTriggerRagdollsAndKillsTeamsThenFinishesWhenAllAreDead()
     {
@@ -233,7 +226,6 @@ public class LevelLogicTests : SceneTest
         Assert.True(m.finished);
     }
 
-    // J6
     [Fact]
     public void Action4RefusesWhileAnEnemyLivesButAction3Finishes()
     {
@@ -250,7 +242,6 @@ public class LevelLogicTests : SceneTest
         Assert.True(m.finished);
     }
 
-    // J7
     [Fact]
     public void TeleportZoneMovesTheBodiesInItsBoxAndRecentresOnThePlayer()
     {

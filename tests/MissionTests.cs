@@ -24,7 +24,6 @@ public class MissionTests : SceneTest
         return LevelBuilder.MakeMission();
     }
 
-    // J39 J48
     [Fact]
     public void MissionCountsKillsAndFinishesOnceWithStatsRankMusicAndTour()
     {
@@ -55,7 +54,6 @@ public class MissionTests : SceneTest
         Assert.Equal("LevelSelect", Scene);
     }
 
-    // J39
     [Fact]
     public void RankFollowsThresholdsAndSavedBestsOnlyRise()
     {
@@ -82,7 +80,6 @@ public class MissionTests : SceneTest
         Assert.Equal(7, PlayerPrefs.GetInt("SampleScenescore"));
     }
 
-    // J40
     [Fact]
     public void MissionSelectLoadsOnlyListedMissionsWithinProgress()
     {
@@ -100,7 +97,6 @@ public class MissionTests : SceneTest
         Assert.Equal("One", Scene);
     }
 
-    // J41
     [Fact]
     public void ViolenceScreenFadesWaitsForAKeyThenLoadsLevelSelect()
     {
@@ -143,7 +139,6 @@ public class MissionTests : SceneTest
         void Update() => throw new InvalidOperationException("boom");
     }
 
-    // J42
     [Fact]
     public void ErrorDetectorShowsTheFirstErrorPausesCopiesClosesAndRestarts()
     {
@@ -183,7 +178,6 @@ public class MissionTests : SceneTest
         Assert.True(!d.image.activeSelf && Time.timeScale == 1);
     }
 
-    // J43
     [Fact]
     public void DiscordButtonOpensTheInvite()
     {
@@ -193,7 +187,6 @@ public class MissionTests : SceneTest
         Assert.Equal("OpenURL: https://discord.gg/exampleinvite", logged);
     }
 
-    // J44
     [Fact]
     public void SpawnIconsSelectAndShowTheirTextWhileAnyIsHovered()
     {
@@ -211,7 +204,6 @@ public class MissionTests : SceneTest
         Assert.Equal("Barrel", ed.selectedObj);
     }
 
-    // J45
     [Fact]
     public void NameReaderPicksNamesOfTheSpeciesOrItsFallback()
     {
@@ -219,7 +211,6 @@ public class MissionTests : SceneTest
         Assert.Equal("GLITCH GOD 3000 HAS ACTIVATED HIS HOLY SPELL", NameReader.RandomName("dragon"));
     }
 
-    // J49
     [Fact]
     public void FadersFadeOrShrinkAndRemoveThemselves()
     {
@@ -241,7 +232,6 @@ public class MissionTests : SceneTest
         Assert.False(sr);
     }
 
-    // J50
     [Fact]
     public void RotateTurnsCounterclockwiseByDegrees()
     {

@@ -50,7 +50,6 @@ public class WorldTests : SceneTest
         return MakePlayer(Vector2.zero, null);
     }
 
-    // J14
     [Fact]
     public void GlassTakesABulletAndShattersInFire()
     {
@@ -79,7 +78,6 @@ public class WorldTests : SceneTest
         return s;
     }
 
-    // J15
     [Fact]
     public void SpawnerDropsACrateEachCycleAndACrateBreaksUnderDamage()
     {
@@ -99,7 +97,7 @@ public class WorldTests : SceneTest
         Assert.Equal(2, Object.FindObjectsOfType<CrateScript>().Length);
     }
 
-    // J15: only the spawner's own Ground collider may overlap it, and a hidden one spawns nothing
+    // Only the spawner's own Ground collider may overlap it, and a hidden one spawns nothing
     [Fact]
     public void SpawnerWithGroundNearOrHiddenSpawnsNothing()
     {
@@ -113,7 +111,7 @@ public class WorldTests : SceneTest
         Assert.Equal(2, Count("Crate(Clone)", 5));
     }
 
-    // J16: in the engine the belt's velocity carries what touches it (the stand-in has no friction)
+    // In the engine the belt's velocity carries what touches it (the stand-in has no friction)
     [Fact]
     public void BeltMovesAtItsSpeedButStaysInPlace()
     {
@@ -135,7 +133,7 @@ public class WorldTests : SceneTest
         return rb;
     }
 
-    // J17: past 40 units an object stops and hides, past 60 it also freezes; its own constraints come back
+    // Past 40 units an object stops and hides, past 60 it also freezes; its own constraints come back
     [Fact]
     public void FarObjectsStopHideAndFreezeThenComeBack()
     {
@@ -173,7 +171,6 @@ public class WorldTests : SceneTest
         return g.AddComponent<SnowyObject>();
     }
 
-    // J18
     [Fact]
     public void SnowifierSnowsOnOpenObjectsOnly()
     {
@@ -188,7 +185,7 @@ public class WorldTests : SceneTest
         Assert.False(open.GetComponent<SnowyObject>());
     }
 
-    // J18: low intensity, a moving body above, and the object's own collider
+    // Low intensity, a moving body above, and the object's own collider
     [Fact]
     public void SnowyObjectSnowsOnlyInSnowAndIgnoresMovingBodiesAndItself()
     {
@@ -205,7 +202,6 @@ public class WorldTests : SceneTest
         Assert.True(Has(self, "Snow"));
     }
 
-    // J19
     [Fact]
     public void GrassLeansAwayFromAPassingBodyThenSettles()
     {
@@ -218,7 +214,6 @@ public class WorldTests : SceneTest
         Assert.InRange(Mathf.DeltaAngle(0, grass.eulerAngles.z), -1, 1);
     }
 
-    // J20
     [Fact]
     public void ParallaxLayerSitsBetweenOriginAndCamera()
     {
@@ -234,7 +229,6 @@ public class WorldTests : SceneTest
         Assert.Equal(new Vector3(-1, 2, 0), p.transform.position);
     }
 
-    // J21
     [Fact]
     public void PixelCamFixSetsAQuarterOfTheScreenAsReference()
     {
@@ -243,7 +237,7 @@ public class WorldTests : SceneTest
         Assert.Equal((480, 270), (cam.refResolutionX, cam.refResolutionY));
     }
 
-    // J22: dynamic bodies are ignored after the first contact, kinematic and static ones are not
+    // Dynamic bodies are ignored after the first contact, kinematic and static ones are not
     [Fact]
     public void TailPartStopsTouchingDynamicBodiesOnly()
     {
@@ -258,7 +252,6 @@ public class WorldTests : SceneTest
         Assert.Equal(new[] { kin, wall }.OrderBy(g => g.name), contacts.Take(n).Select(c => c.gameObject).OrderBy(g => g.name));
     }
 
-    // J23
     [Fact]
     public void JointBreakPlaysTheSoundWhereTheObjectStands()
     {
@@ -272,7 +265,6 @@ public class WorldTests : SceneTest
         Assert.Equal(new Vector2(2, 3), (Vector2)s.transform.position);
     }
 
-    // J24
     [Fact]
     public void MarkersActOnTheBodyUnderThemAndRemoveThemselves()
     {
