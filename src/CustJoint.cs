@@ -1,12 +1,5 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.SceneManagement;
-using UnityEngine.Audio;
-using TMPro;
-using Random = UnityEngine.Random;
-using Object = UnityEngine.Object;
-using Collider2D = UnityEngine.Collider2D;
 
 /// <summary>
 /// Drives a limb as a kinematic-like follower of transConnect, keeping the offset it had at start

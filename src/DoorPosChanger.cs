@@ -1,11 +1,4 @@
-using System;
 using UnityEngine;
-using UnityEngine.SceneManagement;
-using UnityEngine.Audio;
-using TMPro;
-using Random = UnityEngine.Random;
-using Object = UnityEngine.Object;
-using Collider2D = UnityEngine.Collider2D;
 
 /// <summary>
 /// On its own id, moves point2 of every door with targetId, changing where those doors open to.

@@ -1,11 +1,4 @@
-using System;
 using UnityEngine;
-using UnityEngine.SceneManagement;
-using UnityEngine.Audio;
-using TMPro;
-using Random = UnityEngine.Random;
-using Object = UnityEngine.Object;
-using Collider2D = UnityEngine.Collider2D;
 
 /// <summary>
 /// Slides between point1 and point2 at a fixed speed; the looping AudioSource plays while moving.

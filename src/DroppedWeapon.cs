@@ -1,11 +1,4 @@
-using System;
 using UnityEngine;
-using UnityEngine.SceneManagement;
-using UnityEngine.Audio;
-using TMPro;
-using Random = UnityEngine.Random;
-using Object = UnityEngine.Object;
-using Collider2D = UnityEngine.Collider2D;
 
 /// <summary>
 /// Ground weapon that can be swapped with the one a body carries in the same slot or emptied of

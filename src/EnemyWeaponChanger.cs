@@ -1,11 +1,4 @@
-using System;
 using UnityEngine;
-using UnityEngine.SceneManagement;
-using UnityEngine.Audio;
-using TMPro;
-using Random = UnityEngine.Random;
-using Object = UnityEngine.Object;
-using Collider2D = UnityEngine.Collider2D;
 
 /// <summary>
 /// Level tool: at start, arms bodies within 0.2 units with the named weapon or strips them, then

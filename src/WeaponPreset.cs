@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 [CreateAssetMenu(fileName = "Weapon", menuName = "Weapon Preset", order = 1)]
 public class WeaponPreset : ScriptableObject

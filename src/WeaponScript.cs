@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using TMPro;
 
 /// <summary>
 /// Drives firing, reloading and casing effects for one body's weapon. Ammo in the magazine lives
