@@ -65,7 +65,7 @@ public class MissionManager : MonoBehaviour
         // that appear later are not in the total.
         foreach (BodyScript body in FindObjectsOfType(typeof(BodyScript)))
         {
-            if (body.isPlayer == false && body.team != PlayerScript.player.bodyScript.team)
+            if (!body.isPlayer && body.team != PlayerScript.player.bodyScript.team)
             {
                 totalEnemyCount++;
             }
@@ -90,7 +90,7 @@ public class MissionManager : MonoBehaviour
     private void Update()
     {
         missionTimer += Time.deltaTime;
-        if (finished == true)
+        if (finished)
         {
             // The finish sequence times itself with unscaled time, so it does not depend on the
             // time scale.
@@ -143,42 +143,42 @@ public class MissionManager : MonoBehaviour
     /// Maps 0-6 to D, C, B, A, S, U, X, matching the rankColors index. Any other number falls to
     /// the default string.
     /// </summary>
-    public static string IntToRank(int num)
+    public static string IntToRank(int rank)
     {
-        string outs;
-        switch (num)
+        string rankName;
+        switch (rank)
         {
             case 0:
-                outs = "D";
+                rankName = "D";
                 break;
             case 1:
-                outs = "C";
+                rankName = "C";
                 break;
             case 2:
-                outs = "B";
+                rankName = "B";
                 break;
             case 3:
-                outs = "A";
+                rankName = "A";
                 break;
             case 4:
-                outs = "S";
+                rankName = "S";
                 break;
             case 5:
-                outs = "U";
+                rankName = "U";
                 break;
             case 6:
-                outs = "X";
+                rankName = "X";
                 break;
             default:
-                outs = "ass";
+                rankName = "ass";
                 break;
         }
-        return outs;
+        return rankName;
     }
     public void FinishMission()
     {
         // Runs only once per mission; later calls return here.
-        if (finished == true)
+        if (finished)
         {
             return;
         }
@@ -216,24 +216,24 @@ public class MissionManager : MonoBehaviour
         rank = 0;
         // Share of all damage that was dealt; both branches equal dealt/(dealt+received). Dealt
         // 300, received 100 gives 0.75; no damage at all gives 0.
-        float ratio = damageDealt + damageReceived > 0 ? (damageDealt > damageReceived ? 1 - (damageReceived / (damageReceived + damageDealt)) : damageDealt / (damageReceived + damageDealt)) : (0);
+        float damageRatio = damageDealt + damageReceived > 0 ? (damageDealt > damageReceived ? 1 - (damageReceived / (damageReceived + damageDealt)) : damageDealt / (damageReceived + damageDealt)) : (0);
         // Accuracy as hits/(hits+misses): 9 hits and 1 miss give 0.9; no shots give 0.
-        float shots = (hitShots + missedShots > 0 ? (hitShots > missedShots ? 1 - (missedShots / ((float)missedShots + (float)hitShots)) : hitShots / ((float)missedShots + (float)hitShots)) : (0));
-        float headshotRat = ((float)headShots / (float)hitShots);
+        float accuracy = (hitShots + missedShots > 0 ? (hitShots > missedShots ? 1 - (missedShots / ((float)missedShots + hitShots)) : hitShots / ((float)missedShots + hitShots)) : (0));
+        float headshotRatio = ((float)headShots / hitShots);
         // With no hits, 0/0 would give NaN, so the headshot ratio counts as full instead.
         if (hitShots == 0)
         {
-            headshotRat = 1;
+            headshotRatio = 1;
         }
-        damageText.text = "Damage ratio: " + Mathf.RoundToInt(ratio * 100) + "%";
-        shotsText.text = "Accuracy: " + Mathf.RoundToInt(shots * 100) + "%";
-        headshotsText.text = "Headshot ratio: " + Mathf.RoundToInt(headshotRat * 100) + "%";
+        damageText.text = "Damage ratio: " + Mathf.RoundToInt(damageRatio * 100) + "%";
+        shotsText.text = "Accuracy: " + Mathf.RoundToInt(accuracy * 100) + "%";
+        headshotsText.text = "Headshot ratio: " + Mathf.RoundToInt(headshotRatio * 100) + "%";
 
         // Kill fraction scaled by a weighted sum clamped to 1. Weights total 1.98, so accuracy
-        // 0.6, headshots 0.2 and ratio 0.5 already give 0.998. With 90% kills that makes 0.898,
+        // 0.6, headshots 0.2 and damage ratio 0.5 already give 0.998. With 90% kills that makes 0.898,
         // rank B.
-        float performance = (float)killAmount / (float)totalEnemyCount;
-        performance *= Mathf.Clamp01((shots * 0.86f + headshotRat * 0.26f + ratio * 0.86f));
+        float performance = (float)killAmount / totalEnemyCount;
+        performance *= Mathf.Clamp01((accuracy * 0.86f + headshotRatio * 0.26f + damageRatio * 0.86f));
 
         performanceText.text = "Total performance:" + Mathf.RoundToInt(performance * 100) + "%";
         // Thresholds: below 0.75 D, below 0.85 C, below 0.9 B, below 0.95 A, else S.
@@ -266,7 +266,7 @@ public class MissionManager : MonoBehaviour
         // into X.
         if (rank == 4 && killAmount >= totalEnemyCount && GameManager.main.swapAmount > 0)
         {
-            if (GameManager.main.hardMode == false)
+            if (!GameManager.main.hardMode)
             {
                 rank = 5;
                 finalToNextText.text = "Finish on brutal mode for rank X";
@@ -279,7 +279,7 @@ public class MissionManager : MonoBehaviour
         }
         if (MusicManager.main)
         {
-            if (MusicManager.main.source.mute == true)
+            if (MusicManager.main.source.mute)
             {
                 MusicManager.main.source.mute = false;
                 MusicManager.main.source2.mute = false;

@@ -16,7 +16,7 @@ public class NewMusicManager : MonoBehaviour
     public float intensity;
     [SerializeField] List<AudioSource> sources;
     float layerAmount;
-    float lowCutoff;
+    float targetIntensity;
     float syncCheckTime;
     List<AIScript> ais;
     public float desiredVolume;
@@ -57,30 +57,26 @@ public class NewMusicManager : MonoBehaviour
             Destroy(item);
         }
         sources.Clear();
-        sources = new List<AudioSource>();
-        ProcTrack track;
-        Progression prog;
-
-        currentTrack = track = scaryTrack;
-        curProgression = prog = track.progressions[Random.Range(0, track.progressions.Length)];
-        layerAmount = prog.Clips.Length;
-        trackVol = track.volume;
+        currentTrack = scaryTrack;
+        curProgression = currentTrack.progressions[Random.Range(0, currentTrack.progressions.Length)];
+        layerAmount = curProgression.Clips.Length;
+        trackVol = currentTrack.volume;
         // Blocks shuffling until intensity has risen again after shuffleTime runs out.
         hasShuffledLayers = true;
-        for (int i = 0; i < prog.Clips.Length; i++)
+        for (int i = 0; i < curProgression.Clips.Length; i++)
         {
-            AudioSource a = gameObject.AddComponent<AudioSource>();
-            a.playOnAwake = false;
-            a.dopplerLevel = 0;
-            a.spatialBlend = 0;
-            a.loop = true;
-            a.volume = 0;
-            a.clip = prog.Clips[i];
-            a.outputAudioMixerGroup = ResourceManager.main.mixer;
+            AudioSource layerSource = gameObject.AddComponent<AudioSource>();
+            layerSource.playOnAwake = false;
+            layerSource.dopplerLevel = 0;
+            layerSource.spatialBlend = 0;
+            layerSource.loop = true;
+            layerSource.volume = 0;
+            layerSource.clip = curProgression.Clips[i];
+            layerSource.outputAudioMixerGroup = ResourceManager.main.mixer;
             // All layers are scheduled for the same DSP time so they start aligned. Update sets
             // their volumes.
-            a.PlayScheduled(AudioSettings.dspTime);
-            sources.Add(a);
+            layerSource.PlayScheduled(AudioSettings.dspTime);
+            sources.Add(layerSource);
         }
         if (!enabled)
         {
@@ -97,7 +93,7 @@ public class NewMusicManager : MonoBehaviour
         // Skipping is ignored while the player is observed.
         if (Input.GetKeyDown(PlayerScript.player.keys["SkipSong"]))
         {
-            if (PlayerScript.player.observed == false)
+            if (!PlayerScript.player.observed)
             {
                 SelectSong();
             }
@@ -108,7 +104,7 @@ public class NewMusicManager : MonoBehaviour
         // 5 s, half within 15 s, and nothing after that.
         for (int i = 0; i < ais.Count; i++)
         {
-            if (ais[i].body.IsConsc() == true && ais[i].targetBody == player)
+            if (ais[i].body.IsConsc() && ais[i].targetBody == player)
             {
                 if (ais[i].timeSinceLastSeen < 5)
                 {
@@ -120,23 +116,23 @@ public class NewMusicManager : MonoBehaviour
                 }
             }
         }
-        lowCutoff = Mathf.Lerp(lowCutoff, 1 - PlayerScript.player.bodyScript.stamina / PlayerScript.player.bodyScript.maxHealth + threatAmount * 1.35f, Time.deltaTime * 2);
-        // Intensity jumps up to lowCutoff only while some threat exists. Otherwise it decays by
+        targetIntensity = Mathf.Lerp(targetIntensity, 1 - player.stamina / player.maxHealth + threatAmount * 1.35f, Time.deltaTime * 2);
+        // Intensity jumps up to targetIntensity only while some threat exists, and always decays by
         // 0.05 per second, so going from full to zero takes 20 s.
-        if (intensity < lowCutoff)
+        if (intensity < targetIntensity)
         {
             if (threatAmount > 0)
             {
-                intensity = lowCutoff;
+                intensity = targetIntensity;
             }
         }
         intensity -= Time.deltaTime * 0.05f;
         intensity = Mathf.Clamp01(intensity);
-        if (finishedMission== true)
+        if (finishedMission)
         {
             intensity = 0;
         }
-        if (PlayerScript.player.bodyScript.isAlive == false)
+        if (!player.isAlive)
         {
             if (GameManager.main.swapAmount <= 0)
             {
@@ -235,27 +231,23 @@ public class NewMusicManager : MonoBehaviour
             Destroy(item);
         }
         sources.Clear();
-        sources = new List<AudioSource>();
-        ProcTrack track;
-        Progression prog;
-
-        currentTrack = track =  combatTracks[Random.Range(0, combatTracks.Length)];
-        curProgression = prog = track.progressions[Random.Range(0, track.progressions.Length)];
-        layerAmount = prog.Clips.Length;
-        trackVol = track.volume;
+        currentTrack = combatTracks[Random.Range(0, combatTracks.Length)];
+        curProgression = currentTrack.progressions[Random.Range(0, currentTrack.progressions.Length)];
+        layerAmount = curProgression.Clips.Length;
+        trackVol = currentTrack.volume;
         hasShuffledLayers = true;
-        for (int i = 0; i < prog.Clips.Length; i++)
+        for (int i = 0; i < curProgression.Clips.Length; i++)
         {
-            AudioSource a = gameObject.AddComponent<AudioSource>();
-            a.playOnAwake = false;
-            a.dopplerLevel = 0;
-            a.spatialBlend = 0;
-            a.loop = true;
-            a.volume = 0;
-            a.clip = prog.Clips[i];
-            a.outputAudioMixerGroup = ResourceManager.main.mixer;
-            a.PlayScheduled(AudioSettings.dspTime);
-            sources.Add(a);
+            AudioSource layerSource = gameObject.AddComponent<AudioSource>();
+            layerSource.playOnAwake = false;
+            layerSource.dopplerLevel = 0;
+            layerSource.spatialBlend = 0;
+            layerSource.loop = true;
+            layerSource.volume = 0;
+            layerSource.clip = curProgression.Clips[i];
+            layerSource.outputAudioMixerGroup = ResourceManager.main.mixer;
+            layerSource.PlayScheduled(AudioSettings.dspTime);
+            sources.Add(layerSource);
         }
     }
 }

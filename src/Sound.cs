@@ -55,7 +55,7 @@ public class Sound : MonoBehaviour
         if(clip != null)
         {
             GameObject obj = new GameObject("Quick Audio", typeof(AudioSource));
-            AudioSource S = obj.GetComponent<AudioSource>();
+            AudioSource source = obj.GetComponent<AudioSource>();
             obj.transform.position = pos;
             // Depth is set to the camera's z so that 3D falloff depends only on x and y distance.
             obj.transform.position = new Vector3(obj.transform.position.x, obj.transform.position.y, Camera.main.transform.position.z);
@@ -64,11 +64,11 @@ public class Sound : MonoBehaviour
             {
                 // A random pitch from 0.75 to 1.25 changes the clip's play time, which is used
                 // below for cleanup.
-                adjustedPitch = S.pitch = UnityEngine.Random.Range(0.75f, 1.25f);
+                adjustedPitch = source.pitch = UnityEngine.Random.Range(0.75f, 1.25f);
             }
             else
             {
-                S.pitch = pitch;
+                source.pitch = pitch;
             }
             if (follow)
             {
@@ -77,22 +77,22 @@ public class Sound : MonoBehaviour
 
             if (twoDimensional)
             {
-                S.spatialBlend = 0;
+                source.spatialBlend = 0;
             }
             else
             {
-                S.spatialBlend = 1;
+                source.spatialBlend = 1;
             }
 
-            S.dopplerLevel = 0;
+            source.dopplerLevel = 0;
 
-            S.outputAudioMixerGroup = ResourceManager.main.mixer;
+            source.outputAudioMixerGroup = ResourceManager.main.mixer;
 
-            S.volume = volume;
+            source.volume = volume;
 
 
 
-            S.PlayOneShot(clip);
+            source.PlayOneShot(clip);
             // The object lasts as long as the pitched clip; e.g. a 2 s clip at pitch 0.8 lives 2.5
             // s. Without pitch shift a custom pitch is not counted.
             Destroy(obj, (clip.length / adjustedPitch));
