@@ -32,7 +32,7 @@ public class DroppedWeapon : MonoBehaviour {
 		soundcool -= Time.deltaTime;
 		ammoSprite.transform.position = transform.position + Vector3.up * .6f;
 		ammoSprite.transform.rotation = Quaternion.identity;
-		// Blinks with a 0.3 s period while ammo remains.
+		// Blinks with a 0.6 s period while ammo remains.
 		if (ammoAmount > 0 && Mathf.PingPong (Time.time, .3f) > .15f) {
 			ammoSprite.enabled = true;
 		} else {

@@ -55,7 +55,8 @@ public class WeaponScript : MonoBehaviour
     }
 
     /// <summary>
-    /// This check and Shoot's checks must agree: a negative cooldown and a conscious body.
+    /// Mirrors Shoot's cooldown and consciousness checks; ammo, unarmed and dismembered are not
+    /// checked here.
     /// </summary>
     public bool CanShoot(){
         return cooldown < 0 && body.IsConsc();
@@ -82,15 +83,15 @@ public class WeaponScript : MonoBehaviour
     /// can stop it.
     /// </summary>
     public IEnumerator Reload() {
-        int rand = 0;
-        // For special reloads, rand picks which clip in specialAnims to play. With magSize 5, ammo
-        // 1 and 2 reserve rounds, 2 < 5 and 2 < 4, so rand = 5 - 2 = 3. Otherwise rand = ammo.
-        // specialAnims needs an entry for every index up to magSize.
+        int specialAnimIndex = 0;
+        // For special reloads, specialAnimIndex picks which clip in specialAnims to play. With
+        // magSize 5, ammo 1 and 2 reserve rounds, 2 < 5 and 2 < 4, so the index is 5 - 2 = 3.
+        // Otherwise it is ammo. specialAnims needs an entry for every index below magSize.
         if (stats.hasSpecialReload){
             if (body.ammoAmount[stats.ammoType] < stats.magSize && body.ammoAmount[stats.ammoType] < stats.magSize - ammo)
-                rand = stats.magSize - body.ammoAmount[stats.ammoType];
+                specialAnimIndex = stats.magSize - body.ammoAmount[stats.ammoType];
             else 
-                rand = ammo;
+                specialAnimIndex = ammo;
         }
 
         // Playing idle first restarts the state, so the reload clip always begins at time 0.
@@ -98,8 +99,8 @@ public class WeaponScript : MonoBehaviour
         if (!stats.hasSpecialReload)
             body.ArmsAnimator.Play(stats.ReloadAnim.name, 0, 0f);
         else {
-            body.ArmsAnimator.Play(stats.specialAnims[rand].name, 0, 0f);
-            lastAnimLength = stats.specialAnims[rand].length;
+            body.ArmsAnimator.Play(stats.specialAnims[specialAnimIndex].name, 0, 0f);
+            lastAnimLength = stats.specialAnims[specialAnimIndex].length;
         }
         // The animator speed and the wait below use the same multiplier, so the clip and the
         // refill end together. A reloadSpeedMult of 2 halves both.
@@ -108,7 +109,7 @@ public class WeaponScript : MonoBehaviour
         if (!stats.hasSpecialReload)
             yield return new WaitForSeconds(stats.ReloadAnim.length / body.reloadSpeedMult);
         else
-            yield return new WaitForSeconds(stats.specialAnims[rand].length / body.reloadSpeedMult);
+            yield return new WaitForSeconds(stats.specialAnims[specialAnimIndex].length / body.reloadSpeedMult);
         // Runs only if the wait finishes; an early finish or a cancel stops the coroutine before
         // this point.
         RefillAmmo();
@@ -176,8 +177,7 @@ public class WeaponScript : MonoBehaviour
     /// </summary>
     public void EarlyReloadFinish(bool isRack) {
         if (isReloading) {
-            // Uses the non-short-circuit & on bools; the result is the same as &&.
-            if (ammo > 0 || ((ammo == 0) & isRack)) {
+            if (ammo > 0 || (ammo == 0 && isRack)) {
                 RefillAmmo();
                 body.OnAmmoChanged.Invoke();
                 body.weaponAmmos[body.currentWeapon] = ammo;
@@ -220,8 +220,8 @@ public class WeaponScript : MonoBehaviour
     }
 
     /// <summary>
-    /// The order of these early returns matters: none of them changes state, so a refused shot
-    /// costs no ammo and sets no cooldown.
+    /// None of these early returns changes state, so a refused shot costs no ammo and sets no
+    /// cooldown.
     /// </summary>
     public void Shoot(){
         if (dismembered){
@@ -312,10 +312,10 @@ public class WeaponScript : MonoBehaviour
                 // Penetration budget for this pellet. A body costs 2, a limb costs 1, and a lamp
                 // or scenery sets it to -1. The ray stops once the budget reaches -1 or below.
                 int tempPens = stats.penetration;
-                float multi = 1;
+                float damageMult = 1;
 
                 if (stats.name == "Garand" && !body.isPlayer)
-                    multi = 0.82f;
+                    damageMult = 0.82f;
                 
                 // If ground lies between the gun's centre line and the muzzle, the ray starts at
                 // the ground contact, so the shot cannot begin on the far side of a wall.
@@ -328,7 +328,7 @@ public class WeaponScript : MonoBehaviour
                 RaycastHit2D[] hits = Physics2D.RaycastAll(startPoint, (transform.right * invert + transform.up * stats.bulletSpread * Random.Range(-1f,1f)).normalized, stats.range, LayerMask.GetMask("Entity", "EntityStand", "Ground", "Default", "Water"));
 
                 bool otherHit = false;
-                bool ignore = true; // We should ignore anything we hit if its going for our ownself
+                bool countShot = true; // a dead limb hit leaves the shot out of the player's count
                 foreach (RaycastHit2D h in hits) {
                     if (!ignoredCols.Contains(h.collider)){
                         if (h.transform.CompareTag("Water"))
@@ -347,24 +347,24 @@ public class WeaponScript : MonoBehaviour
                             }
                         } else {
                         // Shooting damage
-                            float damage = Mathf.Clamp(stats.damage + Random.Range(-stats.damageRange, stats.damageRange) - h.distance * stats.falloff, 1, 999999) * multi;
+                            float damage = Mathf.Clamp(stats.damage + Random.Range(-stats.damageRange, stats.damageRange) - h.distance * stats.falloff, 1, 999999) * damageMult;
 
                             float critDamage = 0;
 
                             if (h.rigidbody)
-                                h.rigidbody.AddForceAtPosition(transform.right * stats.knockback * 1.6f * invert * multi, h.point, ForceMode2D.Impulse);
+                                h.rigidbody.AddForceAtPosition(transform.right * stats.knockback * 1.6f * invert * damageMult, h.point, ForceMode2D.Impulse);
                         
-                            if (h.collider.TryGetComponent<BodyScript>(out BodyScript bodd)){
+                            if (h.collider.TryGetComponent<BodyScript>(out BodyScript hitBody)){
                                 tempPens -= 2;
                                 // No collisions with other nomans AND allies nohow
-                                if (bodd.team == body.team) {
+                                if (hitBody.team == body.team) {
                                     if (body.team == "goodguys")
                                         continue;
                                     else {
                                         if (Random.Range(0f,1f) < 0.05f) {
-                                            bodd.team = "rebel";
-                                            if (bodd.GetComponentInParent<AIScript>()) {
-                                                bodd.GetComponentInParent<AIScript>().targetBody = body;
+                                            hitBody.team = "rebel";
+                                            if (hitBody.GetComponentInParent<AIScript>()) {
+                                                hitBody.GetComponentInParent<AIScript>().targetBody = body;
                                             }
                                         }
                                         return;
@@ -372,27 +372,27 @@ public class WeaponScript : MonoBehaviour
                                 }
 
                                 // Hitting the limb instead of body due to accuracy(if they are crouching)
-                                LimbScript closestLimb = bodd.GetClosestLimb(h.point + (Vector2)transform.right * 0.1f * invert);
+                                LimbScript closestLimb = hitBody.GetClosestLimb(h.point + (Vector2)transform.right * 0.1f * invert);
 
                                 // Spill shit
                                 closestLimb.BloodDrop();
                                 closestLimb.DoWallDrop(transform.right * invert);
 
                                 // Crouch on hit
-                                if (bodd.crouchAmount < 0.4f)
-                                    bodd.crouchAmount += 0.15f;
+                                if (hitBody.crouchAmount < 0.4f)
+                                    hitBody.crouchAmount += 0.15f;
 
-                                bodd.health -= damage;
-                                if (!bodd.isPlayer)
-                                    bodd.stamina -= damage*1.5f;
+                                hitBody.health -= damage;
+                                if (!hitBody.isPlayer)
+                                    hitBody.stamina -= damage*1.5f;
                                 else
-                                    bodd.stamina -= damage*1.38f;
+                                    hitBody.stamina -= damage*1.38f;
 
                                 
                                 // Gore appears only above 25 damage and never on robots.
-                                if (damage > 25 && !bodd.isRobot){
+                                if (damage > 25 && !hitBody.isRobot){
                                     GameObject p = Instantiate((GameObject)Resources.Load("Spawnables/BloodSplashGoreBleed"), closestLimb.transform.position, Quaternion.identity, closestLimb.transform);
-                                    bodd.DropFur();
+                                    hitBody.DropFur();
                                     Destroy(p, 10f);
                                 }
                                 // Crit
@@ -400,24 +400,24 @@ public class WeaponScript : MonoBehaviour
                                     // Crit damage is added on top of the base damage. With damage
                                     // 20 and critDamage 1.5, the total is 20 + 30 = 50.
                                     critDamage = damage * stats.critDamage;
-                                    Sound.Play(bodd.headshotSound, closestLimb.transform.position, false);
-                                    bodd.health -= critDamage;
-                                    bodd.stamina -= critDamage;
-                                    if (!bodd.isPlayer && MissionManager.main)
+                                    Sound.Play(hitBody.headshotSound, closestLimb.transform.position, false);
+                                    hitBody.health -= critDamage;
+                                    hitBody.stamina -= critDamage;
+                                    if (!hitBody.isPlayer && MissionManager.main)
                                         MissionManager.main.headShots += 1;
                                 }
 
                                 // Slowmo
-                                if (body.isPlayer && !PlayerScript.player.inSlowmo && bodd.isAlive){
+                                if (body.isPlayer && !PlayerScript.player.inSlowmo && hitBody.isAlive){
                                     PlayerScript.player.slowmoBar += (damage + critDamage) * 0.075f;
                                 }
 
                                 // Only living targets count as a hit and go into the mission
                                 // damage totals.
-                                if (bodd.isAlive){
+                                if (hitBody.isAlive){
                                     otherHit = true; // We actually hit shit
                                     if (MissionManager.main) {
-                                        if (bodd.isPlayer)
+                                        if (hitBody.isPlayer)
                                             MissionManager.main.damageReceived += damage + critDamage;
                                         else
                                             MissionManager.main.damageDealt += damage + critDamage;
@@ -425,14 +425,14 @@ public class WeaponScript : MonoBehaviour
                                 }
 
                                 // Call this dude out
-                                bodd.Damaged(closestLimb.isCritical);
-                                bodd.DoGrunt();
+                                hitBody.Damaged(closestLimb.isCritical);
+                                hitBody.DoGrunt();
 
                                 // Wound
                                 DoWound(closestLimb, h.point + (Vector2)transform.right * 0.3f * invert, transform.right * invert, stats.bloodSplash);
 
                                 // Number
-                                GameManager.main.DamageNumber(closestLimb.transform.position, damage + critDamage, bodd);
+                                GameManager.main.DamageNumber(closestLimb.transform.position, damage + critDamage, hitBody);
 
                                 if (closestLimb.passer)
                                     closestLimb.passer.relevantDismember.currentDamage += damage;
@@ -444,16 +444,16 @@ public class WeaponScript : MonoBehaviour
                                     // halved when the target is crouching. The player's punch
                                     // flips sign each hit so it alternates.
                                     if (Mathf.Abs(closestLimb.body.currentRecoil) < 250){
-                                        float multi2 = 1;
+                                        float aimPunchMult = 1;
                                         if (closestLimb.body.crouchAmount > 0.5f){
-                                            multi2 = 0.5f;
+                                            aimPunchMult = 0.5f;
                                         }
                                         if (closestLimb.body.isPlayer){
-                                            closestLimb.body.currentRecoil += PlayerScript.player.aimPunchAmount * multi2;
+                                            closestLimb.body.currentRecoil += PlayerScript.player.aimPunchAmount * aimPunchMult;
                                             PlayerScript.player.aimPunchAmount *= -1;
                                         }
                                         else
-                                            closestLimb.body.currentRecoil += Random.Range(-140f, 140f) * multi2;
+                                            closestLimb.body.currentRecoil += Random.Range(-140f, 140f) * aimPunchMult;
                                     }
                                 } else if (closestLimb.limbType == 2){
                                     // Slowdown is 6.5% of damage. A 20 damage hit adds 1.3.
@@ -461,12 +461,12 @@ public class WeaponScript : MonoBehaviour
                                 }
 
                                 // Shoving
-                                if (bodd.controlState != BodyScript.RagdollState.FullControl){
+                                if (hitBody.controlState != BodyScript.RagdollState.FullControl){
                                     closestLimb.rb.AddForceAtPosition(transform.right * invert * stats.knockback * 1.65f, h.point, ForceMode2D.Impulse);
                                 }
 
                                 // Shkply Camera
-                                if (bodd.isPlayer){
+                                if (hitBody.isPlayer){
                                     CameraFollow.cam.AddOffset(new Vector2(Random.Range(-damage - critDamage, damage + critDamage) * 0.3f, Random.Range(-damage - critDamage, damage + critDamage) * 0.3f));
                                     CameraFollow.cam.AddRot(Random.Range(-damage - critDamage, damage + critDamage) * 0.2f);
                                     if (damage > 20 || closestLimb.isCritical)
@@ -475,12 +475,12 @@ public class WeaponScript : MonoBehaviour
 
                                 // APRS-13 gaming
                                 if (isRoza)
-                                    if (bodd.temporarySlowdown < 0.5f)
-                                        bodd.temporarySlowdown = 0.5f;
+                                    if (hitBody.temporarySlowdown < 0.5f)
+                                        hitBody.temporarySlowdown = 0.5f;
                             
                                 // Each body passed through cuts later hit damage on this pellet to
-                                // a third; a limb halves it at 487.
-                                multi *= 0.33f;
+                                // a third; a limb halves it.
+                                damageMult *= 0.33f;
                             
                             } else if (h.collider.TryGetComponent<LimbScript>(out LimbScript limb)){
                                 tempPens -= 1;
@@ -494,7 +494,7 @@ public class WeaponScript : MonoBehaviour
                                     if (limb.body.isAlive)
                                         otherHit = true;
                                     else
-                                        ignore = false;
+                                        countShot = false;
                                     if (!limb.body.isPlayer)
                                         limb.body.stamina -= damage*1.5f;
                                     else
@@ -516,7 +516,7 @@ public class WeaponScript : MonoBehaviour
                                             MissionManager.main.headShots += 1;
                                     }
                                     if (body.isPlayer){
-                                    Sound.Play((AudioClip)Resources.Load<AudioClip>("Sounds/Hitmark"),Vector2.zero, true, false);
+                                    Sound.Play(Resources.Load<AudioClip>("Sounds/Hitmark"),Vector2.zero, true, false);
                                     // Slowmo
                                         if (!PlayerScript.player.inSlowmo && limb.body.isAlive)
                                             PlayerScript.player.slowmoBar += (damage + critDamage) * 0.075f;
@@ -580,7 +580,7 @@ public class WeaponScript : MonoBehaviour
                             
                                 // Limb hits halve the damage multiplier for any further
                                 // penetration.
-                                multi *= 0.5f;
+                                damageMult *= 0.5f;
                             } else if (h.transform.gameObject.CompareTag("Lamp")) {
                                 Destroy(h.transform.gameObject);
                                 Sound.Play((AudioClip)Resources.Load("Sounds/LightBreak"), h.point);
@@ -646,7 +646,7 @@ public class WeaponScript : MonoBehaviour
 
                 // Only player shots are counted. A shot that hit a dead limb, or that returned
                 // early on a friendly hit, counts as neither a hit nor a miss.
-                if ((body.isPlayer && MissionManager.main) && ignore){
+                if ((body.isPlayer && MissionManager.main) && countShot){
                     if (otherHit)
                         MissionManager.main.hitShots += 1;
                     else
