@@ -18,9 +18,9 @@ public class DelayedTrigger : MonoBehaviour {
 			// Cleared before sending, so it fires once per activation even if the message loops
 			// back to this id.
 			counting = false;
-			var level = GameObject.FindGameObjectsWithTag ("Activateable");
-			foreach (var c in level) {
-				c.SendMessage ("Activate", targetId, SendMessageOptions.DontRequireReceiver);
+			var activateables = GameObject.FindGameObjectsWithTag ("Activateable");
+			foreach (var activateable in activateables) {
+				activateable.SendMessage ("Activate", targetId, SendMessageOptions.DontRequireReceiver);
 			}
 		}
 	}

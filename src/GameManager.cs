@@ -44,8 +44,8 @@ public class GameManager : MonoBehaviour
         }
         wallColls = colls.ToArray();
         // ObjectUnloader compares squared distances.
-        ObjectUnloader.dist = unloadDistance * unloadDistance;
-        ObjectUnloader.distTwo = freezeDistance * freezeDistance;
+        ObjectUnloader.sqrUnloadDist = unloadDistance * unloadDistance;
+        ObjectUnloader.sqrFreezeDist = freezeDistance * freezeDistance;
         if (!rainSound)
         {
             rainSound = Resources.Load<AudioClip>("Sounds/rainLoop");
@@ -119,9 +119,9 @@ public class GameManager : MonoBehaviour
         var go = new GameObject("DamageNumber", typeof(TextMeshPro), typeof(global::DamageNumber));
         go.transform.position = pos;
         go.GetComponent<TextMeshPro>().text = Mathf.RoundToInt(dmg).ToString();
-        var num = go.GetComponent<global::DamageNumber>();
-        num.body = body;
-        num.value = dmg;
+        var damageNumber = go.GetComponent<global::DamageNumber>();
+        damageNumber.body = body;
+        damageNumber.value = dmg;
     }
 
     public void EnableAllAis()

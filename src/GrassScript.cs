@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class GrassScript : MonoBehaviour {
     SpriteRenderer sprite;
-    float speed;
+    float targetAngle;
     void Start() {
         sprite = GetComponent<SpriteRenderer>();
         float colOffset = Random.Range(-0.1f, 0.1f);
@@ -19,20 +19,20 @@ public class GrassScript : MonoBehaviour {
         speedCheck = !speedCheck;
         if (speedCheck) {
             // Only the first four overlaps are read; the first with a rigidbody sets the sway.
-            Collider2D[] c = new Collider2D[4];
-            Physics2D.OverlapCircleNonAlloc(transform.position, 0.6f, c);
-            for (int i = 0; i < c.Length; i++) {
-                if (c[i] && c[i].attachedRigidbody) {
+            Collider2D[] overlaps = new Collider2D[4];
+            Physics2D.OverlapCircleNonAlloc(transform.position, 0.6f, overlaps);
+            for (int i = 0; i < overlaps.Length; i++) {
+                if (overlaps[i] && overlaps[i].attachedRigidbody) {
                     // A body moving right at 10 units/s sets a target of -30 degrees, leaning the
                     // grass away from it.
-                    speed = -c[i].attachedRigidbody.velocity.x * 3;
+                    targetAngle = -overlaps[i].attachedRigidbody.velocity.x * 3;
                     break;
                 }
             }
         }
-        speed = Mathf.Clamp(speed, -80, 80);
-        transform.eulerAngles = new Vector3(0, 0, Mathf.LerpAngle(transform.eulerAngles.z, speed, 5 * Time.deltaTime));
+        targetAngle = Mathf.Clamp(targetAngle, -80, 80);
+        transform.eulerAngles = new Vector3(0, 0, Mathf.LerpAngle(transform.eulerAngles.z, targetAngle, 5 * Time.deltaTime));
         // Without fresh input the target decays toward zero, letting the blade settle upright.
-        speed = Mathf.Lerp(speed, 0, Time.deltaTime);
+        targetAngle = Mathf.Lerp(targetAngle, 0, Time.deltaTime);
     }
 }

@@ -8,11 +8,11 @@ public class ObjectUnloader : MonoBehaviour
     RigidbodyConstraints2D constraints;
     byte checkTimer;
     /// <summary>
-    /// Both are squared distances, compared against the squared distance to the camera. Past dist
-    /// the body stops simulating and is hidden; past distTwo it is also frozen.
+    /// Both are squared distances, compared against the squared distance to the camera. Past
+    /// sqrUnloadDist the body stops simulating and is hidden; past sqrFreezeDist it is also frozen.
     /// </summary>
-    public static float dist;
-    public static float distTwo;
+    public static float sqrUnloadDist;
+    public static float sqrFreezeDist;
     void Start()
     {
         rb = GetComponent<Rigidbody2D>();
@@ -29,18 +29,18 @@ public class ObjectUnloader : MonoBehaviour
     }
     public void CheckDistance()
 	{
-        float playerDist = ((Vector2)transform.position - (Vector2)Camera.main.transform.position).sqrMagnitude;
-        bool sim = playerDist < dist;
+        float sqrCameraDist = ((Vector2)transform.position - (Vector2)Camera.main.transform.position).sqrMagnitude;
+        bool sim = sqrCameraDist < sqrUnloadDist;
         if (rb)
         {
             rb.simulated = sim;
-            if (playerDist > distTwo)
+            if (sqrCameraDist > sqrFreezeDist)
             {
                 rb.constraints = RigidbodyConstraints2D.FreezeAll;
             }
             else
             {
-                // The body's own constraints are restored and the body woken only if this script froze it.
+                // A fully frozen body, as this script leaves it, gets its own constraints back and is woken.
                 if (rb.constraints == RigidbodyConstraints2D.FreezeAll)
                 {
                     rb.constraints = constraints;

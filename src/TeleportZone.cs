@@ -16,14 +16,14 @@ public class TeleportZone : MonoBehaviour
 
         // The box uses the collider size but not the object's scale.
         var cols = Physics2D.OverlapBoxAll(transform.position, GetComponent<BoxCollider2D>().size, transform.eulerAngles.z);
-        List<BodyScript> otherBodies = new List<BodyScript>();
+        List<BodyScript> teleportedBodies = new List<BodyScript>();
         foreach (var col in cols)
         {
             // A body is found both through its own collider and through its limbs; the list
             // stops it from being moved twice.
-            if (col.TryGetComponent(out BodyScript bs) && !otherBodies.Contains(bs))
+            if (col.TryGetComponent(out BodyScript bs) && !teleportedBodies.Contains(bs))
             {
-                otherBodies.Add(bs);
+                teleportedBodies.Add(bs);
                 bs.transform.position = teleportPoint.transform.position;
                 if (bs.isPlayer)
                 {
@@ -42,9 +42,9 @@ public class TeleportZone : MonoBehaviour
             {
                 // The list stops a body with several limbs in the box from being moved more than
                 // once.
-                if (!otherBodies.Contains(limb.body))
+                if (!teleportedBodies.Contains(limb.body))
                 {
-                    otherBodies.Add(limb.body);
+                    teleportedBodies.Add(limb.body);
                     limb.body.transform.position = teleportPoint.transform.position;
                     if (limb.body.isPlayer)
                     {
