@@ -25,16 +25,16 @@ public class CustJoint : MonoBehaviour {
 		oldPos = transConnect.TransformPoint (origOffset);
 		// Expects child 0 to hold the joints; each is re-anchored onto this new body at its
 		// current world position so nothing jumps on start.
-		var childrenjo = transform.GetChild (0).GetComponents<Joint2D> ();
-		foreach (var jo in childrenjo) {
+		var childJoints = transform.GetChild (0).GetComponents<Joint2D> ();
+		foreach (var jo in childJoints) {
 			jo.connectedBody = rb;
 		}
-		var childrenj = transform.GetChild (0).GetComponents<HingeJoint2D> ();
-		foreach (var jo in childrenj) {
+		var childHinges = transform.GetChild (0).GetComponents<HingeJoint2D> ();
+		foreach (var jo in childHinges) {
 			jo.connectedAnchor = transform.InverseTransformPoint (transform.GetChild (0).TransformPoint (jo.anchor));
 		}
-		var childrenj2 = transform.GetChild (0).GetComponents<SpringJoint2D> ();
-		foreach (var jo in childrenj2) {
+		var childSprings = transform.GetChild (0).GetComponents<SpringJoint2D> ();
+		foreach (var jo in childSprings) {
 			jo.connectedAnchor = transform.InverseTransformPoint (transform.GetChild (0).TransformPoint (jo.anchor));
 		}
 		var allChildRB = transform.GetComponentsInChildren <Rigidbody2D> ();

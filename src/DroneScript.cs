@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Hovering enemy that hunts the nearest scan result of another team and keeps itself upright.
+/// Hovering enemy that hunts a body of another team from its scan and keeps itself upright.
 /// </summary>
 public class DroneScript : MonoBehaviour {
 	Rigidbody2D rb;
@@ -62,7 +62,7 @@ public class DroneScript : MonoBehaviour {
 			} else {
 				propulsion = Vector2.right * forceMult * rb.mass;
 			}
-			// Two stacked lifts: above 0.9 units under the target it climbs at 1.7, below the
+			// Two stacked lifts: below 0.9 units above the target it climbs at 1.7, below the
 			// target at 2.7, plus more when falling faster than 5.
 			if (transform.position.y < target.transform.position.y + .9f + Mathf.Sin(sine)) {
 				propulsion += Vector2.up * rb.mass * forceMult * 1.7f;

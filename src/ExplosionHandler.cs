@@ -180,7 +180,7 @@ public class ExplosionHandler : MonoBehaviour
         
         // Backdrop crack and floor crack
         {
-            bool crated = false;
+            bool insideWall = false;
             // A backdrop crack appears only if the blast centre lies inside one of the wall
             // colliders.
             foreach (BoxCollider2D g in GameManager.wallColls)
@@ -189,12 +189,12 @@ public class ExplosionHandler : MonoBehaviour
                 {
                     if (g.OverlapPoint(pos))
                     {
-                        crated = true;
+                        insideWall = true;
                     }
                 }
             }
             
-            if (crated)
+            if (insideWall)
             {
                 GameObject crack = (GameObject)Instantiate(Resources.Load("Spawnables/BackgroundCrack"), pos, Quaternion.Euler(0, 0, Random.Range(0f, 360f)));
 

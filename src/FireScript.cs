@@ -8,19 +8,18 @@ using UnityEngine;
 public class FireScript : MonoBehaviour
 {
     [HideInInspector] public float fuel;
-    private AudioSource scrapeSource;
-    // Start is called before the first frame update
+    private AudioSource fireLoopSource;
     void Awake()
     {
         // Random burn duration of 3 to 37 seconds at fuelConsMult 1.
         fuel = Random.Range(3f,37f);
-        scrapeSource = gameObject.AddComponent<AudioSource>();
-        scrapeSource.loop = true;
-        scrapeSource.clip = Resources.Load<AudioClip>("Sounds/fireLoop");
-        scrapeSource.volume = 0.5f;
-        scrapeSource.outputAudioMixerGroup = ResourceManager.main.mixer;
-        scrapeSource.spatialBlend = 1f;
-        scrapeSource.Play();
+        fireLoopSource = gameObject.AddComponent<AudioSource>();
+        fireLoopSource.loop = true;
+        fireLoopSource.clip = Resources.Load<AudioClip>("Sounds/fireLoop");
+        fireLoopSource.volume = 0.5f;
+        fireLoopSource.outputAudioMixerGroup = ResourceManager.main.mixer;
+        fireLoopSource.spatialBlend = 1f;
+        fireLoopSource.Play();
     }
 
     // Update is called once per frame
@@ -28,11 +27,11 @@ public class FireScript : MonoBehaviour
     {
         fuel -= Time.deltaTime*fuelConsMult;
         if(fuel < 0 ){
-           // The script is removed at once so damage stops, but the object lingers one second so
-           // the particles can fade.
+           // The script is removed at the end of this frame so damage stops, but the object
+           // lingers one second so the particles can fade.
            Destroy(this);
            GetComponent<ParticleSystem>().Stop();
-           scrapeSource.Stop();
+           fireLoopSource.Stop();
            Destroy(gameObject, 1);
         }
 
@@ -42,10 +41,10 @@ public class FireScript : MonoBehaviour
         if(updateTime < 0){
             updateTime = origUpdateTime;
 
-            Collider2D[] burnDamage = Physics2D.OverlapCircleAll(transform.position, 1f);
+            Collider2D[] nearbyColliders = Physics2D.OverlapCircleAll(transform.position, 1f);
 
             List<BodyScript> damagedBodies = new List<BodyScript>();
-            foreach(Collider2D coll in burnDamage){
+            foreach(Collider2D coll in nearbyColliders){
                 if(coll.gameObject.CompareTag("Water")){
                     fuel = -1;
                 }

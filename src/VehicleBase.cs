@@ -324,7 +324,7 @@ public class VehicleBase : MonoBehaviour
             if (occupant.isInWater)
                 engineDisabled = true;
 
-            // Throws the driver out if they are no longer fully alive or the vehicle is destroyed.
+            // Throws the driver out if they are no longer in full control or the vehicle is destroyed.
             if (occupant.controlState != BodyScript.RagdollState.FullControl || health <= 0)
             {
                 occupant.ExitVehicle();

@@ -66,7 +66,7 @@ public class VehiclePart : MonoBehaviour
                 Destroy(spark, 3);
             }
 
-            // Damage lowers the part's health, and the vehicle's too.
+            // Damage lowers the part's health and, while it holds or for the main part, the vehicle's.
             Damage(impactVelocity * vehicle.impactDamageMult);
 
             //small hit to driver

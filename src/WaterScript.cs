@@ -49,8 +49,8 @@ public class WaterScript : MonoBehaviour
                 main.startSpeed = new ParticleSystem.MinMaxCurve(splashSpeed*0.3f, splashSpeed * 0.8f);
                 main.startLifetime = splashSpeed * 0.1f;
 
-                var col = spat.emission;
-                col.SetBurst(0, new ParticleSystem.Burst() { time = 0, count = splashSpeed * 10, cycleCount = 1, probability = 1 });
+                var emission = spat.emission;
+                emission.SetBurst(0, new ParticleSystem.Burst() { time = 0, count = splashSpeed * 10, cycleCount = 1, probability = 1 });
                 Destroy(go, 1.2f);
             }
     }
