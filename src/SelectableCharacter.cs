@@ -1,11 +1,11 @@
 using UnityEngine;
 
+/// <summary>
+/// Plain data entry for a character shown in the selection screen.
+/// </summary>
 [System.Serializable]
 public class SelectableCharacter
 {
-    /// <summary>
-    /// Plain data entry for a character shown in the selection screen.
-    /// </summary>
     public string name;
     public string prefabPath;
     [TextArea]

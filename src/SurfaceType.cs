@@ -1,9 +1,9 @@
 using UnityEngine;
 
+/// <summary>
+/// Marks a collider's surface with a type that other scripts read.
+/// </summary>
 public class SurfaceType : MonoBehaviour
 {
-    /// <summary>
-    /// Marks a collider's surface with a type that other scripts read.
-    /// </summary>
     public SType type;
 }
