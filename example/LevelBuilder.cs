@@ -27,7 +27,7 @@ public static class LevelBuilder
         return go;
     }
 
-    public static T Text<T>(string name, Transform parent = null) where T : Component
+    public static T Make<T>(string name, Transform parent = null) where T : Component
     {
         return Make(name, Vector2.zero, parent, typeof(T)).GetComponent<T>();
     }
@@ -58,7 +58,7 @@ public static class LevelBuilder
     }
 
     /// <summary>
-    /// A MissionManager with its texts, finish screen and one after-point (its second child).
+    /// A MissionManager with its texts, finish screen and one after-point (under its second child).
     /// </summary>
     public static MissionManager MakeMission()
     {
@@ -69,19 +69,19 @@ public static class LevelBuilder
         Make("AfterPoints", Vector2.zero, go.transform);
         Make("AfterPoint", new Vector2(3, 2), go.transform.GetChild(1));
         m.finishScreen.SetActive(false);
-        m.blackImg = Text<Image>("Black");
+        m.blackImg = Make<Image>("Black");
         m.blackImg.gameObject.SetActive(false);
-        m.killsText = Text<TextMeshProUGUI>("Kills");
-        m.missionCompleteText = Text<TextMeshProUGUI>("Complete");
-        m.finalKillsText = Text<TextMeshProUGUI>("FinalKills");
-        m.finalRankText = Text<TextMeshProUGUI>("Rank");
-        m.finalToNextText = Text<TextMeshProUGUI>("ToNext");
-        m.timeText = Text<TextMeshProUGUI>("Time");
-        m.damageText = Text<TextMeshProUGUI>("Damage");
-        m.shotsText = Text<TextMeshProUGUI>("Shots");
-        m.headshotsText = Text<TextMeshProUGUI>("Headshots");
-        m.performanceText = Text<TextMeshProUGUI>("Performance");
-        m.ingameTimeText = Text<TextMeshProUGUI>("IngameTime");
+        m.killsText = Make<TextMeshProUGUI>("Kills");
+        m.missionCompleteText = Make<TextMeshProUGUI>("Complete");
+        m.finalKillsText = Make<TextMeshProUGUI>("FinalKills");
+        m.finalRankText = Make<TextMeshProUGUI>("Rank");
+        m.finalToNextText = Make<TextMeshProUGUI>("ToNext");
+        m.timeText = Make<TextMeshProUGUI>("Time");
+        m.damageText = Make<TextMeshProUGUI>("Damage");
+        m.shotsText = Make<TextMeshProUGUI>("Shots");
+        m.headshotsText = Make<TextMeshProUGUI>("Headshots");
+        m.performanceText = Make<TextMeshProUGUI>("Performance");
+        m.ingameTimeText = Make<TextMeshProUGUI>("IngameTime");
         m.rankColors = new[] { Color.white, Color.white, Color.white, Color.white, Color.white, Color.white, Color.white };
         go.SetActive(true);
         return m;
@@ -187,8 +187,8 @@ public static class LevelBuilder
         p.bodyScript = body;
         p.mainCanvas = Make("Canvas", Vector2.zero, null, typeof(Canvas)).GetComponent<Canvas>();
         p.crossLine = Make("CrossLine", Vector2.zero, null, typeof(LineRenderer)).GetComponent<LineRenderer>();
-        p.weaponText = Text<TextMeshProUGUI>("WeaponText", p.mainCanvas.transform);
-        p.ammoText = Text<TextMeshProUGUI>("AmmoText", p.mainCanvas.transform);
+        p.weaponText = Make<TextMeshProUGUI>("WeaponText", p.mainCanvas.transform);
+        p.ammoText = Make<TextMeshProUGUI>("AmmoText", p.mainCanvas.transform);
         holder.SetActive(true);
         return p;
     }

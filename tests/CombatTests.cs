@@ -253,8 +253,8 @@ public class CombatTests : SceneTest
         b.weapons[2] = big;
         WeaponBackShow back = b.gameObject.AddComponent<WeaponBackShow>();
         back.active = true;
-        back.sprite1 = Text<SpriteRenderer>("Back1");
-        back.sprite2 = Text<SpriteRenderer>("Back2");
+        back.sprite1 = Make<SpriteRenderer>("Back1");
+        back.sprite2 = Make<SpriteRenderer>("Back2");
         Engine.Frame(0.02f);
         Assert.Equal((small.sprite, big.sprite), (back.sprite1.sprite, back.sprite2.sprite));
         b.ChangeWeapon(0);

@@ -100,7 +100,7 @@ public class MissionTests : SceneTest
     [Fact]
     public void ViolenceScreenFadesWaitsForAKeyThenLoadsLevelSelect()
     {
-        Image img = LevelBuilder.Text<Image>("Black");
+        Image img = LevelBuilder.Make<Image>("Black");
         img.gameObject.AddComponent<ViolenceScreen>().img = img;
         Run(1);
         Assert.Equal(0, img.color.a);
@@ -119,8 +119,8 @@ public class MissionTests : SceneTest
         ErrorDetector d = go.AddComponent<ErrorDetector>();
         d.image = LevelBuilder.Make("Popup", Vector2.zero, go.transform);
         d.image.SetActive(false);
-        d.errorText = LevelBuilder.Text<TextMeshProUGUI>("Error", go.transform);
-        d.flavorText = LevelBuilder.Text<TextMeshProUGUI>("Flavor", go.transform);
+        d.errorText = LevelBuilder.Make<TextMeshProUGUI>("Error", go.transform);
+        d.flavorText = LevelBuilder.Make<TextMeshProUGUI>("Flavor", go.transform);
         d.flavorTexts = new[] { "oops" };
         d.errorSounds = new[] { Resources.Load<AudioClip>("Sounds/error") };
         go.SetActive(true);
@@ -191,7 +191,7 @@ public class MissionTests : SceneTest
     public void SpawnIconsSelectAndShowTheirTextWhileAnyIsHovered()
     {
         LevelEditor ed = new GameObject("Editor").AddComponent<LevelEditor>();
-        ed.hoverText = LevelBuilder.Text<TextMeshProUGUI>("Hover");
+        ed.hoverText = LevelBuilder.Make<TextMeshProUGUI>("Hover");
         SpawnIcon a = new GameObject("A").AddComponent<SpawnIcon>(), b = new GameObject("B").AddComponent<SpawnIcon>();
         (a.descrption, b.spawnString, b.descrption) = ("A box", "Barrel", "Explodes");
         a.OnPointerEnter(null);
